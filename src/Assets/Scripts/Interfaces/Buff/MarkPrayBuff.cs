@@ -1,0 +1,30 @@
+using LorroRa;
+using UnityEngine;
+
+public class MarkPrayBuff : Buff
+{
+    private int _factor;
+
+    public MarkPrayBuff(int duration)
+    {
+        Duration = duration;
+    }
+
+    public Unit Unit { get; set; }
+    public int Duration { get; set; }
+
+    public bool IsOverTime { get; set; }
+
+    public void Apply(object unit)
+    {
+    }
+
+    public void Undo(object unit)
+    {
+    }
+
+    public Buff Clone()
+    {
+        return new MarkPrayBuff(Duration);
+    }
+}

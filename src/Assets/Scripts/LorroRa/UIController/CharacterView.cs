@@ -1,0 +1,9 @@
+using UnityEngine;
+using TMPro;
+
+namespace LorroRa
+{
+	public class CharacterView : DialogueView
+	{
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[DisallowMultipleComponent]
+public class SteamManager : MonoBehaviour
+{
+    public static bool Initialized => false;
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace LorroRa {
+    public class SkillActiveView : MonoBehaviour {
+        
+    }
+}

@@ -1,0 +1,5 @@
+namespace LorroRa {
+    public class CargoSlotView : ShopSlotView {
+
+    }
+}

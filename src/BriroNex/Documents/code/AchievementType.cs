@@ -1,0 +1,9 @@
+namespace LorroRa
+{
+    public enum AchievementType
+    {
+        Quest,
+        Character, 
+        Exploration
+    }
+}

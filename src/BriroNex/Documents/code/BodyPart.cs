@@ -1,0 +1,9 @@
+namespace LorroRa
+{
+    public enum BodyPart
+    {
+        Feet,
+        Body,
+        Head
+    }
+}

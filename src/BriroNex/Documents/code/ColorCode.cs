@@ -1,0 +1,9 @@
+namespace LorroRa
+{
+    public enum ColorCode
+    {
+        red,
+        green,
+        black,
+    }
+}

@@ -1,0 +1,11 @@
+namespace LorroRa
+{
+    public enum CrewQuality
+    {
+        Poor,
+        Average,
+        Good,
+        Excellent,
+        Invalid
+    }
+}

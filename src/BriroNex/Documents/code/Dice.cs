@@ -1,0 +1,10 @@
+namespace LorroRa
+{
+    public enum Dice
+    {
+        first,
+        second,
+        third,
+        fourth
+    }
+}

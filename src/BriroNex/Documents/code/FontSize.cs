@@ -1,0 +1,11 @@
+namespace LorroRa
+{
+    public enum FontSize
+    {
+        Small,
+        Normal,
+        Large,
+        Larger,
+        ExtraLarge
+    }
+}

@@ -1,0 +1,7 @@
+public enum HexGridType
+{
+    even_q,
+    odd_q,
+    even_r,
+    odd_r,
+}

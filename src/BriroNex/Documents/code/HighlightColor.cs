@@ -1,0 +1,10 @@
+namespace LorroRa
+{
+    public enum HighlightColor
+    {
+        Yellow,
+        Green,
+        Blue,
+        Red
+    }
+}

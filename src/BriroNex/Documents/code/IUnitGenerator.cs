@@ -1,0 +1,6 @@
+using System.Collections.Generic;
+
+public interface IUnitGenerator
+{
+    List<Unit> SpawnUnits(List<Cell> cells);
+}

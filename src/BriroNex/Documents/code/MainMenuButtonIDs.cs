@@ -1,0 +1,12 @@
+namespace LorroRa
+{
+    public enum MainMenuButtonIDs
+    {
+        NewGame,
+        LoadGame,
+        ResumeGame,
+        Options,
+        Extras,
+        Quit
+    }
+}

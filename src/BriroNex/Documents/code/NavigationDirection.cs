@@ -1,0 +1,10 @@
+namespace LorroRa
+{
+    public enum NavigationDirection
+    {
+        Left,
+        Up,
+        Right,
+        Down
+    }
+}

@@ -1,0 +1,9 @@
+namespace LorroRa
+{
+    public enum ObjectiveContainerType
+    {
+        EASY,
+        ADEPT,
+        MASTER
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public enum PC2DAddOrRemoveCameraTarget
+{
+    Add,
+    Remove
+}

@@ -1,0 +1,4 @@
+namespace Com.LuisPedroFonseca.ProCamera2D
+{
+    public enum UpdateType { LateUpdate, FixedUpdate, ManualUpdate }
+}

@@ -1,0 +1,9 @@
+namespace LorroRa
+{
+    public enum WeaponStatus
+    {
+        Unarmed,
+        Melee,
+        Ranged
+    }
+}

@@ -1,0 +1,10 @@
+namespace LorroRa
+{
+    public enum ClosestDirection
+    {
+        Right,
+        Left,
+        Up,
+        Down
+    }
+}

@@ -1,0 +1,10 @@
+namespace LorroRa
+{
+    public enum ControllerTypeConnected
+    {
+        Xbox,
+        Playstation,
+        Other,
+        Nintendo
+    }
+}

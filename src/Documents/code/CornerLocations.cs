@@ -1,0 +1,10 @@
+namespace LorroRa
+{
+    public enum CornerLocations
+    {
+        BotLeft,
+        TopLeft,
+        TopRight,
+        BotRight
+    }
+}

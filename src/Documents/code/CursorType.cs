@@ -1,0 +1,13 @@
+namespace LorroRa
+{
+    public enum CursorType
+    {
+        Default,
+        Pointer,
+        Melee,
+        Range,
+        Invalid,
+        Move,
+        Load
+    }
+}

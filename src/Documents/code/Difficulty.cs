@@ -1,0 +1,10 @@
+namespace LorroRa
+{
+    public enum Difficulty
+    {
+        explorer,
+        adventurer,
+        classic,
+        ironman
+    }
+}

@@ -1,0 +1,9 @@
+namespace LorroRa
+{
+    public enum FontSizeUI
+    {
+        Standard,
+        Medium,
+        Large
+    }
+}

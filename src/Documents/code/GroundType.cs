@@ -1,0 +1,8 @@
+namespace LorroRa
+{
+    public enum GroundType
+    {
+        Land = 0,
+        Water = 1,
+    }
+}

@@ -1,0 +1,12 @@
+namespace LorroRa
+{
+    public enum HexDirection
+    {
+        LEFT,
+        TOPLEFT,
+        TOPRIGHT,
+        RIGHT,
+        BOTRIGHT,
+        BOTLEFT
+    }
+}

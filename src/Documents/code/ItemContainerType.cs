@@ -1,0 +1,8 @@
+namespace LorroRa
+{
+    public enum ItemContainerType
+    {
+        FLASK,
+        TRAVELLERS_BAG
+    }
+}

@@ -1,0 +1,13 @@
+namespace LorroRa
+{
+    public enum QuestStatus
+    {
+        Completed,
+        Failed,
+        Started,
+        Pending,
+        Undiscovered,
+        Discovered,
+        Updated
+    }
+}

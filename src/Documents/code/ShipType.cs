@@ -1,0 +1,10 @@
+namespace LorroRa
+{
+    public enum ShipType
+    {
+        Barque,
+        Brigantine,
+        Galleon,
+        Invalid
+    }
+}

@@ -1,0 +1,10 @@
+namespace LorroRa
+{
+    public enum ShopState
+    {
+        Demo,
+        Steam,
+        GOG,
+        Nintendo
+    }
+}

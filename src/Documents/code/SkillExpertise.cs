@@ -1,0 +1,9 @@
+namespace LorroRa
+{
+    public enum SkillExpertise
+    {
+        Novice,
+        Adept,
+        Master
+    }
+}

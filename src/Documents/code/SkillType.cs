@@ -1,0 +1,12 @@
+namespace LorroRa
+{
+    public enum SkillType
+    {
+        Warrior,
+        Troubadour,
+        Mage,
+        Priest,
+        Rogue,
+        Wayfarer
+    }
+}

@@ -1,0 +1,10 @@
+namespace LorroRa
+{
+    public enum Target
+    {
+        Single,
+        Multiple,
+        Self,
+        Cell
+    }
+}

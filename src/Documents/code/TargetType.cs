@@ -1,0 +1,10 @@
+namespace LorroRa
+{
+    public enum TargetType
+    {
+        Enemies,
+        Allies,
+        All,
+        None
+    }
+}

@@ -1,0 +1,8 @@
+namespace LorroRa
+{
+    public enum TerrainType
+    {
+        Trap,
+        Oil
+    }
+}

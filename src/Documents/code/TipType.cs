@@ -1,0 +1,13 @@
+namespace LorroRa
+{
+    public enum TipType
+    {
+        Exploration,
+        Inventory,
+        Character_Creation,
+        Combat, 
+        Quest, 
+        Ability_Checks, 
+        General
+    }
+}

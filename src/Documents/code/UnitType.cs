@@ -1,0 +1,8 @@
+namespace LorroRa
+{
+    public enum UnitType
+    {
+        Ally,
+        Enemy
+    }
+}

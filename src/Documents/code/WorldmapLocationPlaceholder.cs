@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace LorroRa
+{
+    public class WorldmapLocationPlaceholder : MonoBehaviour
+    {
+        public WorldMapType type;
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+namespace EpicToonFX
+{
+    public class ETFXPitchRandomizer : MonoBehaviour
+    {
+        public float randomPercent = 10;
+
+        private void Start()
+        {
+            GetComponent<AudioSource>().pitch *= 1 + Random.Range(-randomPercent / 100, randomPercent / 100);
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace LorroRa
+{
+	public class TicketSlotView : ShopSlotView
+	{
+		public override void Init(Item item)
+		{
+			base.Init(item);
+			itemTitle.text = item.name;
+		}
+	}
+}

@@ -1,0 +1,41 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace LorroRa
+{
+	[ExecuteInEditMode]
+	public class FLHexGridGenerator : ICellGridGenerator
+	{
+		public GameObject HexagonPrefab;
+
+		public int Height;
+
+		public int Width;
+
+		public override List<Cell> GenerateGrid()
+		{
+			HexGridType hexGridType = ((Width % 2 != 0) ? HexGridType.OddColumn : HexGridType.EvenColumn);
+			List<Cell> list = new List<Cell>();
+			if (HexagonPrefab.GetComponent<Hexagon>() == null)
+			{
+				Debug.LogError("Invalid hexagon prefab provided");
+				return list;
+			}
+			for (int i = 0; i < Height; i++)
+			{
+				for (int j = 0; j < Width; j++)
+				{
+					GameObject gameObject = Object.Instantiate(HexagonPrefab);
+					Vector3 cellDimensions = gameObject.GetComponent<Cell>().GetCellDimensions();
+					gameObject.transform.position = new Vector3((float)j * cellDimensions.x * 0.85f + (float)((i % 2 != 0) ? (cellDimensions.x * 0.43f) : 0), 0f, (float)i * cellDimensions.z * 0.9f);
+					gameObject.GetComponent<Hexagon>().OffsetCoord = new Vector2(Width - j - 1, Height - i - 1);
+					gameObject.GetComponent<Hexagon>().HexGridType = hexGridType;
+					gameObject.GetComponent<Hexagon>().MovementCost = 2;
+					list.Add(gameObject.GetComponent<Cell>());
+					gameObject.transform.parent = CellsParent;
+				}
+			}
+			return list;
+		}
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+namespace LorroRa {
+    public class CharacterFigurePlateView : MonoBehaviour {
+    }
+}

@@ -1,0 +1,7 @@
+namespace LorroRa
+{
+    public class TreasureMapView : DialogueView
+    {
+        
+    }
+}

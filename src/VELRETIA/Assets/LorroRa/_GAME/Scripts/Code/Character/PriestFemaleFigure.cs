@@ -1,0 +1,18 @@
+using UnityEngine;
+
+namespace LorroRa
+{
+    public class PriestFemaleFigure : CharacterFigure
+    {
+        [Header("Priest Female Props")]
+        public CharacterVisual cloak;
+        public CharacterVisual scarf;
+
+        public override void SetClothingActive(int index)
+        {
+            base.SetClothingActive(index);
+            cloak.SetCharacterVisualActive(index);
+            scarf.SetCharacterVisualActive(index);
+        }
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace LorroRa {
+    public class AccordeonToggle : MonoBehaviour {
+    }
+}

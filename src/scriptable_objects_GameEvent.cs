@@ -1,0 +1,20 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace LorroRa
+{
+    [CreateAssetMenu]
+    public class GameEvent : ScriptableObject
+    {
+        private List<GameEventListener> listeners = new List<GameEventListener>();
+
+        public void Raise()
+        {
+            for (int i = listeners.Count - 1; i >= 0; i--)
+                listeners[i].OnEventRaised();
+        }
+
+        public void RegisterListener(GameEventListener listener) { listeners.Add(listener); }
+        public void UnregisterListener(GameEventListener listener) { listeners.Remove(listener); }
+    }
+}
