@@ -65,9 +65,9 @@ namespace LorroRa
 
             foreach (UnitData enemy in enemies)
             {
-                if(worldmapArea == WorldmapArea.empty)
+                if(worldmapArea == WorldmapArea.None)
                 {
-                    if(enemy.area != WorldmapArea.empty)
+                    if(enemy.area != WorldmapArea.None)
                     {
                         availableEnemies.Add(enemy);
                     }

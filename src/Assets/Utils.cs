@@ -1,5 +1,3 @@
-using LorroRa.GalaxyManager;
-
 using System;
 
 namespace LorroRa.Helpers

@@ -7,7 +7,6 @@ using UnityEngine.UI;
 using TMPro;
 
 using LorroRa.Story.UI;
-using LorroRa.RPG;
 
 namespace LorroRa.Story
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using LorroRa.RPG;
 
 namespace LorroRa.Story
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using LorroRa.RPG;
 
 namespace LorroRa.Story.Combat
 {

@@ -83,7 +83,7 @@ namespace LorroRa
                 if (texts[i].GetComponent<StoryMetaTextContainer>() != null)
                     continue;
 
-                if (texts[i].lineSpacing == 1.3f && lineHeight == LineHeight.Normal)
+                if (texts[i].lineSpacing == 1.3f && lineHeight == LineHeight.Medium)
                 {
                     texts[i].lineSpacing = 1f;
                 }

@@ -1,11 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-using LorroRa.DialogueSystem;
 using LorroRa.Story;
-using LorroRa.RPG;
 using LorroRa.Story.UI;
-using LorroRa.Story.World;
 
 namespace LorroRa.Helpers
 {

@@ -22,12 +22,12 @@ namespace LorroRa.Helpers
             return cleanedInput;
         }
 
-        public static string EchoMoney(int number)
+        public static string EchoMoney(this int number)
         {
             return number.ToString("N0", new System.Globalization.CultureInfo("en-US"));
         }
 
-        public static string FirstLetterToUpper(string str)
+        public static string FirstLetterToUpper(this string str)
         {
             if (str == null)
                 return null;

@@ -18,7 +18,7 @@ namespace LorroRa.Helpers
             rectTransform.localPosition -= deltaPosition;
         }
 
-        public static void RemoveChildren(Transform parentContainer)
+        public static void RemoveChildren(this Transform parentContainer)
         {
             for (int i = parentContainer.childCount - 1; i >= 0; i--)
             {

@@ -15,6 +15,7 @@ namespace LorroRa
         Tool,
         Ranged,
         Ammo,
-        Helmet
+        Helmet,
+        None
     }
 }

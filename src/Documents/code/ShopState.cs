@@ -5,6 +5,7 @@ namespace LorroRa
         Demo,
         Steam,
         GOG,
-        Nintendo
+        Nintendo,
+        None
     }
 }

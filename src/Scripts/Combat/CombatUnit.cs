@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 using UnityEngine.Serialization;
+using LorroRa.Helpers;
+using LorroRa.Story.Combat;
 
 namespace LorroRa
 {
@@ -1215,7 +1217,7 @@ namespace LorroRa
             }
             else
             {
-                VFXManager.Instance.Play(LorroRa.ObfuscationBuff.OBFUSCATION_BUFF_VFX_ID, this, 100);
+                VFXManager.Instance.Play(global::ObfuscationBuff.OBFUSCATION_BUFF_VFX_ID, this, 100);
                 SoundManager.Instance.PlaySingle("Harp Buff Defense");
                 Buffs.Add(buff);
                 buff.Apply(this);
@@ -1475,7 +1477,7 @@ namespace LorroRa
             CombatController.Instance.Log(MsgUsedSkill(this, other, skill));
         }
 
-        public void CastSpellOnGroundCell(Skill skill, Cell targetCell, List<Unit> unitsInRange)
+        public void CastSpellOnGroundCell(Skill skill, Cell targetCell, List<Unit> unitsInRange = null)
         {
             CastSkill(skill);
             switch (skill.id)

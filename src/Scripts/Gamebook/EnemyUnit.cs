@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using LorroRa.Story.Combat;
 
 namespace LorroRa
 {
@@ -302,7 +303,7 @@ namespace LorroRa
 			CombatController.Instance.Log(MsgUsedSkill(this, other, "Weakened Assault"));
 			VFXManager.Instance.Play("CurseBuff", other.transform.position, other.GetComponent<CombatUnit>());
 			MonoSingleton<SoundManager>.Instance.PlaySingle("Curse");
-			other.SetWeakened(1, 20, deafen: true);
+			other.SetWeakened(1, 20, true);
 		}
 
 		private void CastEntanglingBolas(HeroUnit other)
@@ -327,7 +328,7 @@ namespace LorroRa
 			CombatController.Instance.Log(MsgUsedSkill(this, other, "Poisonous Jab"));
 			VFXManager.Instance.Play("PoisonExplosion", other);
 			MonoSingleton<SoundManager>.Instance.PlaySingle("Poison");
-			other.OnPoisoned();
+			other.OnPoisoned(MonoSingleton<GamebookManager>.Instance.GetSkillByID("poisonous_vial")!.duration);
 			UpdateStateIfFinished();
 		}
 
@@ -417,7 +418,7 @@ namespace LorroRa
 			}
 			if (enemyID.Equals("vampire_uttaku"))
 			{
-				(defender as HeroUnit)!.SetWeakened(1, 20, deafen: true);
+				(defender as HeroUnit)!.SetWeakened(1, 20, true);
 			}
 			if (enemyID.Equals("big_boy"))
 			{

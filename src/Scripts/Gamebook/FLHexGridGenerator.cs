@@ -14,7 +14,7 @@ namespace LorroRa
 
 		public override List<Cell> GenerateGrid()
 		{
-			HexGridType hexGridType = ((Width % 2 != 0) ? HexGridType.OddColumn : HexGridType.EvenColumn);
+			HexGridType hexGridType = ((Height % 2 != 0) ? HexGridType.even_r : HexGridType.odd_r);
 			List<Cell> list = new List<Cell>();
 			if (HexagonPrefab.GetComponent<Hexagon>() == null)
 			{

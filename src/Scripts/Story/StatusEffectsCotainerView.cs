@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using LorroRa.Helpers;
 
 namespace LorroRa {
     public class StatusEffectsCotainerView : MonoBehaviour {

@@ -981,7 +981,7 @@ namespace LorroRa{
         public int GetCompleteQuestsAmount(){
             int completes = 0;
             foreach(var quest in _quests.quests){
-                if(quest.GetQuestStatus(this) == QuestStatus.Complete){
+                if(quest.GetQuestStatus(this) == QuestStatus.Completed){
                     completes++;
                 }
             }

@@ -176,7 +176,9 @@ namespace UnityEngine
                 }
                 return copy;
             }
-            object clone = Activator.CreateInstance(type, true);
+            object clone = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(type, true)
+                : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
             CopyFields(value, clone, map);
             return clone;
         }

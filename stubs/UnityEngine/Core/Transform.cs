@@ -195,9 +195,10 @@ namespace UnityEngine
             m_LocalRotation = m_LocalRotation * Quaternion.Euler(eulers);
         }
 
-        public void Rotate(float xAngle, float yAngle, float zAngle)
+        public void Rotate(Vector3 eulers, Space relativeTo)
         {
-            Rotate(new Vector3(xAngle, yAngle, zAngle));
+            Quaternion q = Quaternion.Euler(eulers);
+            m_LocalRotation = relativeTo == Space.Self ? m_LocalRotation * q : q * m_LocalRotation;
         }
 
         public Vector3 TransformPoint(Vector3 p)

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using LorroRa.Story.Combat;
 
 public class CellGridStateAttackSelected : CellGridState
 {

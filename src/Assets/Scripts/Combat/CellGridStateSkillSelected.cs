@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using LorroRa;
 using UnityEngine;
+using LorroRa.Story.Combat;
+using LorroRa.Story;
 
 /// <summary>
 /// State of the CellGrid when an user has selected a unit's skill.
@@ -80,7 +82,7 @@ public class CellGridStateSkillSelected : CellGridState
                 return;
             }
         }
-        else if(_skill.target == Target.SingleTarget)
+        else if(_skill.target == Target.Single)
         {
             if(_unitsInRange.Contains(unit) && _unit.ActionPoints > 0)
             {
@@ -228,7 +230,7 @@ public class CellGridStateSkillSelected : CellGridState
             return;
         }
 
-        if (_skill.target == Target.SingleTarget)
+        if (_skill.target == Target.Single)
         {
             CursorManager.Instance.SetCursor(CursorType.Invalid);
             return;
@@ -321,7 +323,7 @@ public class CellGridStateSkillSelected : CellGridState
         {
             _cellGrid.NearestTargetCell = _unit.Cell.GetNeighbours(_cellGrid.Cells)[0];
         }
-        else if (_skill.target == Target.SingleTarget && _skill.targetType == TargetType.None)
+        else if (_skill.target == Target.Single && _skill.targetType == TargetType.None)
         {
             _cellGrid.NearestTargetCell = _cellsInRange[_cellsInRange.Count / 2];
         }

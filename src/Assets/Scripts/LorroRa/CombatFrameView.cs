@@ -3,6 +3,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using System;
 using System.Text;
+using LorroRa.Helpers;
 
 namespace LorroRa
 {

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
 using TMPro;
+using LorroRa.Story.Combat;
 
 namespace LorroRa
 {

@@ -6,10 +6,10 @@ namespace LorroRa
     public class InventoryController : MonoBehaviour
     {
         public static InventoryController Instance;
-        [HideInInspector] public Canvas canvas { get; private set; }
-        [HideInInspector] public ItemDraggedView draggedItem { get; private set; }
+        public Canvas canvas { get; private set; }
+        public ItemDraggedView draggedItem { get; private set; }
         public CharacterSheetView characterSheet { get; private set; }
-        [HideInInspector] public ContextMenuView contextMenu { get; private set; }
+        public ContextMenuView contextMenu { get; private set; }
 
         public ItemList itemList;
         [HideInInspector] public BackpackView backpack;

@@ -56,6 +56,11 @@ namespace LorroRa
             Modal.OnDialogueHidden -= OnModalDialogueHide;
         }
         
+        public void Choice(string question)
+        {
+            Modal.Choice(question, null);
+        }
+
         public void Choice(string question, UnityAction cancelEvent)
         {
             Modal.Choice(question, cancelEvent);

@@ -4,6 +4,7 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using System.Linq;
 using Ink.Runtime;
+using LorroRa.Story;
 
 namespace LorroRa {
     public class CharacterCreationScreenView : DialogueView {

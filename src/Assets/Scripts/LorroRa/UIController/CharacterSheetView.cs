@@ -1,6 +1,7 @@
 using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
+using LorroRa.Helpers;
 
 namespace LorroRa
 {
@@ -152,7 +153,7 @@ namespace LorroRa
 			ModalController.Instance.Choice("Renounce Sage of Peace from your Adventure Sheet?", delegate {
 				MonoSingleton<GamebookManager>.Instance.RemoveGod("Sage_of_Peace");
 				RefreshUI();
-			});
+			}, null);
 		}
 
 		public void OnApplyButtonClick() {

@@ -75,12 +75,12 @@ namespace LorroRa
 		}
 
 		public void PlaySFXVictory() {
-			MonoSingleton<SoundManager>.Instance.VolumeMusic();
+			MonoSingleton<SoundManager>.Instance.VolumeMusic(MonoSingleton<SettingsManager>.Instance.Settings.musicVolume);
 			MonoSingleton<SoundManager>.Instance.PlaySingle("Victory");
 		}
 
 		public void PlaySfxDefeat() {
-			MonoSingleton<SoundManager>.Instance.VolumeMusic();
+			MonoSingleton<SoundManager>.Instance.VolumeMusic(MonoSingleton<SettingsManager>.Instance.Settings.musicVolume);
 			MonoSingleton<SoundManager>.Instance.PlaySingle("Defeat");
 		}
 	}

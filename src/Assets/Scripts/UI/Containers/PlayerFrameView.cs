@@ -1,6 +1,7 @@
 using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
+using LorroRa.Helpers;
 
 
 namespace LorroRa{

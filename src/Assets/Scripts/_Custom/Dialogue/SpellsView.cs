@@ -1,4 +1,3 @@
-using Galaxy.Debugging;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -6,6 +5,7 @@ using System.Text;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using LorroRa.Helpers;
 
 namespace LorroRa
 {

@@ -1,5 +1,3 @@
-using CustomEvents;
-using CustomInputModule;
 using System;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -52,7 +50,7 @@ namespace LorroRa
                     {
                         RemoveItem(itemSlot);
 
-                    });
+                    }, null);
                     return;
                 }
             }

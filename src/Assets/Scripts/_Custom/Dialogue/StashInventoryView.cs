@@ -1,5 +1,3 @@
-using CustomInputModule;
-using Galaxy.Debugging;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using CustomInputModule;
 using UnityEngine;
 
 namespace LorroRa

@@ -1,8 +1,8 @@
-using Galaxy.Debugging;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using LorroRa.Helpers;
 
 namespace LorroRa
 {
@@ -236,7 +236,7 @@ namespace LorroRa
                 {
                     BuyStashTab();
 
-                });
+                }, null);
             }
             catch (InvalidPurchaseException e)
             {

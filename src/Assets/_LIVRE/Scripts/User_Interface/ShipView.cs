@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using System.Collections.Generic;
+using LorroRa.Helpers;
 
 namespace LorroRa {
     public class ShipView : MonoBehaviour {
@@ -157,7 +158,7 @@ namespace LorroRa {
                 harbourView.shipMarketView.SellItem(item, 1);
                 harbourView.RemoveShip(ship);
                 harbourView.SelectDefault();
-            });
+            }, null);
         }
 
         public void OnSetSailButtonClick() {

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Text;
+using LorroRa.Helpers;
 
 namespace LorroRa {
     public class ShopSlotView : ItemSlotView {

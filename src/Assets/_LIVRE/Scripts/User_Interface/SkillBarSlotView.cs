@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using System;
+using LorroRa.Story.UI;
 
 namespace LorroRa {
     public class SkillBarSlotView : MonoBehaviour {

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
+using LorroRa.Helpers;
 
 namespace LorroRa
 {
@@ -453,7 +454,7 @@ namespace LorroRa
         {
             MonoSingleton<SoundManager>.Instance.PlayBtnClick();
             string msg = "Attention ! Cela réinitialisera les <color=white>Astuces du didacticiel</color> et les affichera à nouveau dans le jeu. Êtes-vous sûr de vouloir réinitialiser ?";
-            ModalController.Instance.Choice(msg, () => StartCoroutine(ResetTipsData()));
+            ModalController.Instance.Choice(msg, () => StartCoroutine(ResetTipsData()), null);
         }
 
         private IEnumerator ResetTipsData()

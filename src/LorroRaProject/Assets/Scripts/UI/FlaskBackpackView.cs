@@ -51,7 +51,7 @@ namespace LorroRa
                 {
                     ItemDropped?.Invoke();
                     
-                    ModalController.Instance.Choice("Cette action supprimera l'objet de votre inventaire. Êtes-vous sûr de vouloir le jeter?", () => RemoveItem(itemSlot));
+                    ModalController.Instance.Choice("Cette action supprimera l'objet de votre inventaire. Êtes-vous sûr de vouloir le jeter?", () => RemoveItem(itemSlot), null);
                     return;
                 }
             }

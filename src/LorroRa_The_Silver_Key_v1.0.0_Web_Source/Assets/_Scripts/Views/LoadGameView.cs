@@ -1,9 +1,9 @@
 using System.Collections.Generic;
-using GalaxyCSharp;
 using UnityEngine;
 using UnityEngine.UI;
 using System;
 using System.Text;
+using LorroRa.Helpers;
 
 namespace LorroRa
 {
@@ -363,7 +363,7 @@ namespace LorroRa
                 {
                     MonoSingleton<GameSaveManager>.Instance.DeleteGameSaveByID(activeTabID);
                     RefreshView();
-                });
+                }, null);
             }
 
         }
@@ -409,7 +409,7 @@ namespace LorroRa
                     activeTab.id // pass active id
                 );
                 OnCloseButtonClick(); // go back to loading screen
-            });
+            }, null);
         }
 
         // ===========================

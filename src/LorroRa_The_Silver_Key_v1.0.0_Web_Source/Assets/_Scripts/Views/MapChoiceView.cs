@@ -93,7 +93,7 @@ namespace LorroRa
                     {
                         MonoSingleton<GamebookManager>.Instance.CheckForFailedQuests();  // check quests before travel; this should be before we resume dialogue so that on the next step, any failed quests triggered are picked up
                         TravelToChoice();
-                    });
+                    }, null);
                 return;
             }
 

@@ -64,7 +64,7 @@ namespace LorroRa
                     ModalController.Instance.Choice("Cette action supprimera l'objet de votre inventaire. Êtes-vous sûr de vouloir le jeter?", () =>
                     {
                         RemoveItem(itemSlot);
-                    });
+                    }, null);
                     return;
                 }
             }

@@ -2,6 +2,9 @@ using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
+using LorroRa.Helpers;
+using LorroRa.Story.UI;
+using LorroRa.Story;
 
 namespace LorroRa {
   public class TooltipController : MonoBehaviour {

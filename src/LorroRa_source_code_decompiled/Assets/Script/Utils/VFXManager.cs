@@ -47,7 +47,7 @@ namespace LorroRa {
     /// </summary>
     /// <param name="ID">VFX ID</param>
     /// <param name="unit">CombatUnit</param>
-    public void Play(string ID, Vector3 position, CombatUnit unit, int duration = 0, float direction = 0) { 
+    public void Play(string ID, Vector3 position, CombatUnit unit = null, int duration = 0, float direction = 0) { 
 
       VFXView target = FindVFXByID(ID);
       if (target == null) {

@@ -5,6 +5,9 @@ using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.Events;
 using Ink.Runtime;
+using LorroRa.Helpers;
+using LorroRa.Story.Combat;
+using LorroRa.Story;
 
 namespace LorroRa
 {

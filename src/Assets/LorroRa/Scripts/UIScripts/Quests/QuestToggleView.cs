@@ -64,7 +64,7 @@ namespace LorroRa
                 return;
             }
 
-            if (quest.GetQuestStatus(gm) == QuestStatus.Finished)
+            if (quest.GetQuestStatus(gm) == QuestStatus.Completed)
             {
                 questLabel.color = green;
             }

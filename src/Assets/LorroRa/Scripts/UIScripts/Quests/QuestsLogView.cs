@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using LorroRa.Helpers;
 
 namespace LorroRa
 {
@@ -168,7 +169,7 @@ namespace LorroRa
             questStatus.color = defaultColor;
             questStatus.GetComponent<Outline>().enabled = false;
 
-            if (quest.GetQuestStatus(gm) == QuestStatus.Finished)
+            if (quest.GetQuestStatus(gm) == QuestStatus.Completed)
             {
                 questStatus.text = "Quête terminée";
                 questStatus.color = green;

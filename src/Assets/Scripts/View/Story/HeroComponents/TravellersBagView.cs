@@ -72,7 +72,7 @@ namespace LorroRa
                     {
                         // Drop item and atore change in the controller
                         RemoveItem(itemSlot);
-                    });
+                    }, null);
                     break;
                 }
             }

@@ -4,6 +4,7 @@ namespace LorroRa
     using UnityEngine.UI;
     using System;
     using System.Text;
+    using LorroRa.Story.Combat;
 
     public class ActionPointsView : MonoBehaviour
     {
@@ -187,7 +188,7 @@ namespace LorroRa
             else if (CellGrid.CellGridState is CellGridStateSkillSelected)
             {
                 if (selectedSkill == null) return;
-                if (selectedSkill.targetType == TargetType.Enemy) RefreshView(selectedSkill.AP);
+                if (selectedSkill.targetType == TargetType.Enemies) RefreshView(selectedSkill.AP);
             }
         }
 

@@ -2,6 +2,8 @@ namespace LorroRa
 {
     using UnityEngine;
     using UnityEngine.UI;
+    using LorroRa.Helpers;
+    using LorroRa.Story;
 
     public class AlliesFrameView : MonoBehaviour
     {

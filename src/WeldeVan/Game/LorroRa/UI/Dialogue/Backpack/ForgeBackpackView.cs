@@ -58,7 +58,7 @@ namespace LorroRa
                             () =>
                             {
                                 RemoveItem(itemSlot);
-                            }
+                            }, null
                         );
                     return;
                 }

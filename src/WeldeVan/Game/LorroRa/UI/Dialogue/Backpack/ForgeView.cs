@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using System.Collections;
 using System.Collections.Generic;
+using LorroRa.Helpers;
 
 namespace LorroRa
 {
@@ -260,7 +261,7 @@ namespace LorroRa
                         () => 
                         {
                             StartCoroutine(BeginEnchantItem ());
-                        }
+                        }, null
                     );
             }
             catch(InvalidPurchaseException e)

@@ -421,7 +421,7 @@ namespace LorroRa
                     {
                         RemoveCargoItemFromShip(slot.Item);
                         shipView.RemoveItem(slot);
-                    });
+                    }, null);
             }
         }
 

@@ -1,4 +1,5 @@
 using UnityEngine;
+using LorroRa.Story;
 
 namespace LorroRa
 {

@@ -146,7 +146,7 @@ namespace LorroRa
             return GetComponent<SpriteRenderer>().color.a;
         }
 
-        public IEnumerator Jerk(Unit other, float movementTime)
+        public IEnumerator Jerk(Unit other, float movementTime = 0.25f)
         {
             var originPos = transform.position;
             var translation = other.GetComponentInChildren<UnitHighlighter>().transform.position - originPos;
