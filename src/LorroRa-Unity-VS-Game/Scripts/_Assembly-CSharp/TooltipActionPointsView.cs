@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
+using LorroRa.Story.Combat;
 namespace LorroRa
 {
 	public class TooltipActionPointsView : MonoBehaviour
@@ -377,7 +378,7 @@ namespace LorroRa
 			bool result = false;
 			if (IsSkillState())
 			{
-				if (highlightedObject is Unit && _skill.targetType == CombatTargetType.EnemyUnit)
+				if (highlightedObject is Unit && _skill.targetType == TargetType.Enemies)
 				{
 					result = true;
 				}

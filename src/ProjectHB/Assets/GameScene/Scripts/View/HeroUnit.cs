@@ -2,6 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using LorroRa.Helpers;
+using LorroRa.Story.Combat;
 
 
 namespace LorroRa
@@ -881,7 +883,7 @@ namespace LorroRa
             int cost = 0;
             string requirements = "No requirements";
 
-            basicAttack.SetSkillData(title, desc, icon, AP, cooldown, maxCharges, range, residual, numberOfTargets, cost);
+            basicAttack.SetSkillData(title, desc, icon, AP, residual, cooldown, range, numberOfTargets, maxCharges, cost);
             basicAttack.requirements = requirements;
 
             return basicAttack;

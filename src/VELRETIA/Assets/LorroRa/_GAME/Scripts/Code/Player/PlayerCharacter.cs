@@ -245,6 +245,12 @@ namespace LorroRa
             return learnedSkills.ContainsItemNamed(skillID);
         }
 
+        // a skill the player has learned (memorized or not), as skill requirements ask
+        public bool HasSkillById(string skillID)
+        {
+            return HasLearnedSkill(skillID);
+        }
+
         public int GetMoney(CurrencyType type = CurrencyType.Shards)
         {
             return type == CurrencyType.Mithrals ? mithrals : money;
