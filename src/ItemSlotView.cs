@@ -2,6 +2,7 @@ using System;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using UnityEngine;
+using LorroRa.Story.UI;
 
 namespace LorroRa
 {
@@ -306,7 +307,7 @@ namespace LorroRa
 			}
 			else if (eventData.button == PointerEventData.InputButton.Left)
 			{
-				if (Input.GetKey(KeyCode.LeftControl))
+				if (Input.GetKey(KeyCode.LeftControl) && !SlotIsDisabled())
 				{
 					OnItemControlClick?.Invoke(this);
 				} else

@@ -139,7 +139,7 @@ namespace LorroRa {
         }
 
         public void OnRollDiceStop() {
-            SoundManager.Instance.PlaySingle("Dés");
+            SoundManager.Instance.PlaySingle("Dice");
             story.OnCompleteLuckCheck(CalculateLuckCheckResult(), choice); // Complete story piece
         }
 

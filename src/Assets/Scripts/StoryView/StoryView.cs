@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Ink.Runtime;
 using UnityEngine.UI;
+using LorroRa.Helpers;
 
 namespace LorroRa
 {
@@ -46,7 +47,7 @@ namespace LorroRa
         private List<GameObject> renderedText = new List<GameObject>();
         private List<ChoiceView> renderedChoices = new List<ChoiceView>();
 
-        private Story story;
+        private Ink.Runtime.Story story;
         private int renderedIndex;
         private float renderedContentHeight;
 
@@ -150,6 +151,7 @@ namespace LorroRa
 
             UnsubscribeOnChoiceDeselection();
             renderedChoices = new List<ChoiceView>();
+            OnDropItemContinueChoice = null;
             TransformHelper.RemoveChildren(choiceGroupContainer.transform);
             TransformHelper.RemoveChildren(cityContainer.transform);
 
@@ -208,6 +210,192 @@ namespace LorroRa
             foreach (Line line in renderedContent.printedLines) {
                 PrepareContentView(line.text, line.tags);
             }
+        }
+
+        // How PrepareContentView reads a story line (ink text, its tags after #).
+        // A line of text becomes a StoryTextView. A line holding one of Constants.STORY_ICON_LABELS (">>ICON_STAMINA>>"...)
+        // becomes a StoryMetaTextView showing that icon before the rest of the text.
+        // A meta line is a marker alone on its line, with its arguments as the line's tags; it shows no text:
+        //   >>>ITEM # sword # arrows5 ...       a loot chest with these items (a number at the end: the stack size),
+        //   >>>ITEM # pyramid_stashed_equipment  or with the items stashed under that key (Constants.STASH_EQUIPMENT_TAGS)
+        //   >>>COMBAT # encounter_id            a "COMBAT !" choice; the encounter's knot has .victory and .defeat stitches
+        //   >>>SHOW_MAP                        the choices ("knot>>text") go onto the map, "Continuer d'avancer." shows it
+        //   >>>CITY                            the town of the current knot (TownViewList) in place of the choices
+        //   >>>SKILL_CHECK [# stats: Label]    a dice roll against ink stats_label (set by the tag if given), difficulty
+        //                                      and bonus; ink "check" gets the result
+        //   >>>LUCK_CHECK                      a dice roll; ink "score" gets the result
+        //   >>>RIDDLE # riddle_var             an answer box in place of the choices; the ink string variable riddle_var
+        //                                      holds the accepted answers ("time,the time"); ink "check" gets whether
+        //                                      the answer was right
+        //        SKILL_CHECK, LUCK_CHECK and RIDDLE go on through the hidden choice ">>>ROLL"
+        //   >>>DROP                            the story goes on through the hidden choice ">>>DROP" once an item is dropped
+        //        SKILL_CHECK, LUCK_CHECK, RIDDLE and DROP look for their hidden choice, so each must be the last line before
+        //        the choices; one whose hidden choice is gone (as on a load after it was done) is left out
+        //   >>>TELEPORT_LOCATION # location_id [# map_id]   where a choice marked >>>TELEPORT takes the player
+        //   >>>MARKET_LOCATION # knot_id        the market a choice marked >>>MARKET opens (Resources CSVs/market_<knot_id>)
+        //   >>>IMAGE # image_id                 the picture Resources/Images/<image_id>
+        //   >>>ACHIEVEMENT # ACH_ID ...         unlocks the achievements
+        //   >>>HIDE                             nothing is shown
+        // These are kept in the RenderedContent and replayed on a load. The story actions (STORY_ACTIONS) are not kept,
+        // so they act only once, when the story reaches them:
+        //   >>>REMOVE_ITEM # item_id ...        takes one of each item (backpack, equipment, flask or bag)
+        //   >>>LOSE_ITEM_AT_RANDOM             takes an item at random
+        //   >>>STASH_EQUIPMENT # key [# backpack] [# money]   stashes the equipment (and backpack, money) in ink key_stashed_*
+        //   >>>EMPTY_INVENTORY                 takes everything carried
+        //   >>>EMPTY_BACKPACK                  takes the backpack's items
+        private void PrepareContentView(string text, List<string> tags)
+        {
+            if (string.IsNullOrEmpty(text)) {
+                return;
+            }
+            if (tags == null) {
+                tags = new List<string>();
+            }
+            if (!text.StartsWith(">>>")) {
+                CreateTextView(text);
+                return;
+            }
+
+            GamebookManager gm = GamebookManager.Instance;
+            switch (text) {
+                case ">>>ITEM":
+                    isLootChest = true;
+                    break;
+                case ">>>COMBAT":
+                    if (tags.Count > 0) {
+                        gm.EncounterID = tags[0];
+                    }
+                    isCombat = true;
+                    break;
+                case ">>>SHOW_MAP":
+                    isMap = true;
+                    break;
+                case ">>>CITY":
+                    isCity = true;
+                    break;
+                case ">>>SKILL_CHECK":
+                    if (tags.Count > 0 && tags[0].StartsWith("stats: ")) {
+                        gm.SetValue("stats_label", GetStatLabelFromTags(tags));
+                    }
+                    isSkill = true;
+                    break;
+                case ">>>LUCK_CHECK":
+                    isLuck = true;
+                    break;
+                case ">>>RIDDLE":
+                    currentRiddleID = tags.Count > 0 ? tags[0] : "default";
+                    isRiddle = GetChoiceByText(">>>ROLL") != null;
+                    break;
+                case ">>>DROP":
+                    OnDropItemContinueChoice = GetChoiceByText(">>>DROP");
+                    break;
+                case ">>>TELEPORT_LOCATION":
+                    if (tags.Count > 0) {
+                        teleportLocationID = tags[0];
+                        teleportLocationMapID = tags.Count > 1 ? tags[1] : "";
+                    }
+                    break;
+                case ">>>MARKET_LOCATION":
+                    if (tags.Count > 0) {
+                        marketLocationID = tags[0];
+                    }
+                    break;
+                case ">>>IMAGE":
+                    if (tags.Count > 0) {
+                        imageID = tags[0];
+                    }
+                    isImage = true;
+                    break;
+                case ">>>ACHIEVEMENT":
+                    foreach (string achievementID in tags) {
+                        gm.AddAch(achievementID);
+                    }
+                    break;
+                case ">>>HIDE":
+                    break;
+                case ">>>REMOVE_ITEM":
+                    foreach (string itemID in tags) {
+                        gm.RemoveItem(itemID);
+                    }
+                    gm.CheckForFailedQuests();
+                    break;
+                case ">>>LOSE_ITEM_AT_RANDOM":
+                    gm.LoseItem();
+                    break;
+                case ">>>STASH_EQUIPMENT":
+                    StashInventory(tags);
+                    break;
+                case ">>>EMPTY_INVENTORY":
+                    gm.EmptyInventory();
+                    break;
+                case ">>>EMPTY_BACKPACK":
+                    gm.EmptyBackpack();
+                    break;
+                default:
+                    Debug.LogWarning("Unknown story meta line: " + text);
+                    break;
+            }
+
+            if (isLootChest) {
+                isLootChest = false;
+                List<string> itemIDs = GetItemIDsFromTags(tags);
+                StoryLootChestView chestPrefab = itemIDs.Count > lootChestPrafab.lootSlots.Length ? lootChestBigPrafab : lootChestPrafab;
+                StoryLootChestView chest = Instantiate(chestPrefab, textContainer.transform);
+                chest.Init(itemIDs);
+                chest.RefreshView();
+                renderedText.Add(chest.gameObject);
+            }
+
+            if (isSkill) {
+                isSkill = false;
+                Choice rollChoice = GetChoiceByText(">>>ROLL");
+                if (rollChoice != null) {
+                    StorySkillCheckView skillCheck = Instantiate(skillCheckPrefab, textContainer.transform);
+                    renderedText.Add(skillCheck.gameObject);
+                    skillCheck.Init(rollChoice, rollChoice);
+                }
+            }
+
+            if (isLuck) {
+                isLuck = false;
+                Choice rollChoice = GetChoiceByText(">>>ROLL");
+                if (rollChoice != null) {
+                    StoryLuckCheckView luckCheck = Instantiate(luckCheckPrefab, textContainer.transform);
+                    renderedText.Add(luckCheck.gameObject);
+                    luckCheck.Init(rollChoice);
+                }
+            }
+
+            if (isImage) {
+                isImage = false;
+                StoryImageView storyImage = Instantiate(storyImagePrefab, textContainer.transform);
+                storyImage.Init(imageID);
+                renderedText.Add(storyImage.gameObject);
+            }
+        }
+
+        private void CreateTextView(string text)
+        {
+            StoryTextView prefab = textPrefab;
+            string icon = GetTextIcon(text);
+            if (!icon.Equals("")) {
+                prefab = metaTextPrefab;
+                text = text.Replace(icon, "").Trim();
+            }
+            StoryTextView instance = Instantiate(prefab, textContainer.transform);
+            instance.SetIcon(icon);
+            instance.Text.text = UpdateTextForJoystick(text);
+            renderedText.Add(instance.gameObject);
+        }
+
+        private Choice GetChoiceByText(string text)
+        {
+            foreach (Choice choice in story.currentChoices) {
+                if (choice.text.Trim().Equals(text)) {
+                    return choice;
+                }
+            }
+            return null;
         }
 
         private void HandleStoryError(string errorMessage)
@@ -602,7 +790,7 @@ namespace LorroRa
                 ModalController.Instance.Choice("Vous êtes sur le point de laisser derrière vous un artefact rare. Êtes-vous sûr de vouloir continuer ?", () => {
                     GamebookManager.Instance.CheckForFailedQuests();
                     SelectChoice(choice);
-                });
+                }, null);
                 return;
             }
             SelectChoice(choice);

@@ -98,7 +98,16 @@ namespace LorroRa {
                     return true;
                 }
             }
-            return false;
+            // no empty slot: top up the stacks of the item (as CanAddItem counts them)
+            if (!CanAddItem (item, stackAmount)) return false;
+            for (int i = 0; i < InventorySlots.Length && stackAmount > 0; i++) {
+                if (InventorySlots[i].CanAddPartialStack (item)) {
+                    int added = Mathf.Min (item.maximumStacks - InventorySlots[i].GetAmount(), stackAmount);
+                    InventorySlots[i].SetAmount (InventorySlots[i].GetAmount() + added);
+                    stackAmount -= added;
+                }
+            }
+            return true;
         }
         public bool HasItem (string itemID) {
             foreach (T item in InventorySlots) {

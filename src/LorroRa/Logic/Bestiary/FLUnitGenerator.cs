@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace LorroRa
 {
-    public class FLUnitGenerator : MonoBehaviour
+    public class FLUnitGenerator : MonoBehaviour, IUnitGenerator
     {
         public Transform UnitsParent;
 
@@ -28,6 +28,7 @@ namespace LorroRa
             activeCells = activeCells.OrderBy(h => _rnd.Next()).ToList();
             for (int i = 0; i < enemies.Count; i++)
             {
+                if (activeCells.Count == 0 || CombatController.Instance.AIPlayersIndexes.Count == 0) break;
                 var cell = activeCells.ElementAt(0);
                 activeCells.RemoveAt(0);
                 Unit unit = SpawnUnit(cell, enemies[i], CombatController.Instance.AIPlayersIndexes.Pop(), UnitType.Enemy);
