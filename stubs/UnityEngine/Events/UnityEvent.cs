@@ -1,6 +1,6 @@
-// Stand-in for Unity's UnityEngine.Events: UnityAction delegates and UnityEvent with runtime listeners only (no
-// persistent, inspector-set calls). Listener lists are not serialized, so a cloned widget starts with no listeners,
-// as Unity's runtime listeners behave after Instantiate.
+// Stand-in for Unity's UnityEngine.Events: UnityAction delegates and UnityEvent. Runtime listeners are not
+// serialized, so a cloned widget starts without them, as in Unity; the persistent calls that a scene or prefab sets
+// in the inspector are serialized (target and method name), so Instantiate re-points them at the clone.
 using System;
 using System.Collections.Generic;
 
@@ -14,6 +14,31 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         [NonSerialized] private List<Delegate> m_Calls = new List<Delegate>();
+        [SerializeField] private List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
+
+        [Serializable]
+        private class PersistentCall
+        {
+            public Object target;
+            public string methodName;
+        }
+
+        /// <summary>A call set in the inspector (the host's scene builders set them as the scene files would).</summary>
+        public void AddPersistentListener(Object target, string methodName)
+        {
+            m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName });
+        }
+
+        protected void InvokePersistentCalls()
+        {
+            foreach (PersistentCall call in m_PersistentCalls.ToArray())
+            {
+                if (call.target)
+                {
+                    call.target.GetType().GetMethod(call.methodName, Type.EmptyTypes).Invoke(call.target, null);
+                }
+            }
+        }
 
         protected void AddCall(Delegate call)
         {
@@ -63,6 +88,7 @@ namespace UnityEngine.Events
 
         public void Invoke()
         {
+            InvokePersistentCalls();
             foreach (Delegate call in GetCalls())
             {
                 ((UnityAction)call)();
@@ -85,6 +111,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0)
         {
+            InvokePersistentCalls();
             foreach (Delegate call in GetCalls())
             {
                 ((UnityAction<T0>)call)(arg0);

@@ -1,0 +1,204 @@
+// The start: Unity, the host, can't run here, so this program does its part. It registers a builder for each scene the
+// game loads (Scenes.cs), loads scene 0 as Unity would, runs the player loop, and reads typed commands on standard
+// input as the stand-in for keyboard, pad and mouse. README.md lists the commands.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace LorroRa.Host
+{
+    public static class Game
+    {
+        public const float FrameTime = 0.05f;
+
+        /// <summary>Registers the scenes and loads scene 0, as Unity does at launch.</summary>
+        public static void Start()
+        {
+            Engine.Reset();
+            Wiring.Reset();
+            Scenes.Register();
+            UnityEngine.SceneManagement.SceneManager.LoadScene(0);
+            Run(0.5f);
+        }
+
+        /// <summary>Runs the player loop for this many seconds of game time.</summary>
+        public static void Run(float seconds)
+        {
+            for (float t = 0f; t < seconds && !Engine.QuitRequested; t += FrameTime)
+            {
+                Engine.RunFrame(FrameTime);
+            }
+        }
+
+        /// <summary>Carries out one typed command; returns what it prints.</summary>
+        public static string Command(string line)
+        {
+            string[] words = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0)
+            {
+                return "";
+            }
+            string arg = words.Length > 1 ? words[1].Trim() : "";
+            switch (words[0].ToLowerInvariant())
+            {
+                case "key":
+                    if (!Enum.TryParse(arg, true, out KeyCode key))
+                    {
+                        return "no key " + arg + "\n";
+                    }
+                    Input.PressKey(key);
+                    break;
+                case "button":
+                    Input.PressButton(arg);
+                    break;
+                case "click":
+                    GameObject target = Find(arg);
+                    if (target == null)
+                    {
+                        return "nothing to click named " + arg + "\n";
+                    }
+                    Selectable selectable = target.GetComponent<Selectable>();
+                    if (selectable != null && !selectable.IsInteractable())
+                    {
+                        return arg + " can't be clicked now\n";
+                    }
+                    PointerEventData click = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
+                    foreach (IPointerClickHandler handler in target.GetComponents<IPointerClickHandler>())
+                    {
+                        handler.OnPointerClick(click);
+                    }
+                    break;
+                case "type":
+                    string[] parts = arg.Split(new[] { ' ' }, 2);
+                    GameObject field = Find(parts[0]);
+                    InputField input = field != null ? field.GetComponent<InputField>() : null;
+                    if (input == null)
+                    {
+                        return "no input field named " + parts[0] + "\n";
+                    }
+                    input.text = parts.Length > 1 ? parts[1] : "";
+                    input.onEndEdit.Invoke(input.text);
+                    break;
+                case "wait":
+                    Run(arg == "" ? 1f : float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture));
+                    return Screen();
+                case "screen":
+                    return Screen();
+                case "quit":
+                    Application.Quit();
+                    return "";
+                default:
+                    return "commands: key K, button B, click NAME, type FIELD TEXT, wait [S], screen, quit\n";
+            }
+            Run(0.5f);
+            return Screen();
+        }
+
+        /// <summary>The active object with this name (or whose button reads this text), the last one drawn on top.</summary>
+        public static GameObject Find(string name)
+        {
+            List<GameObject> all = Drawn().ToList();
+            return all.LastOrDefault(go => string.Equals(go.name, name, StringComparison.OrdinalIgnoreCase) && go.GetComponent<IPointerClickHandler>() != null)
+                ?? all.LastOrDefault(go => string.Equals(go.name, name, StringComparison.OrdinalIgnoreCase))
+                ?? all.LastOrDefault(go => go.GetComponent<IPointerClickHandler>() != null && string.Equals(Label(go), name, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>The active texts, buttons, toggles and fields, in drawing order.</summary>
+        public static string Screen()
+        {
+            StringBuilder screen = new StringBuilder();
+            foreach (GameObject go in Drawn())
+            {
+                Text text = go.GetComponent<Text>();
+                if (go.GetComponent<Toggle>() is Toggle toggle)
+                {
+                    screen.AppendLine("(" + (toggle.isOn ? "x" : " ") + ") " + go.name + Suffix(Label(go)));
+                }
+                else if (go.GetComponent<InputField>() is InputField input)
+                {
+                    screen.AppendLine("<" + go.name + "> " + input.text);
+                }
+                else if (go.GetComponent<Button>() is Button button)
+                {
+                    screen.AppendLine("[" + go.name + "]" + Suffix(Label(go)) + (button.IsInteractable() ? "" : " (off)"));
+                }
+                else if (text != null && text.enabled && !string.IsNullOrWhiteSpace(text.text) && !UnderControl(go))
+                {
+                    screen.AppendLine(text.text.Trim());
+                }
+            }
+            return screen.ToString();
+        }
+
+        private static string Suffix(string label)
+        {
+            return string.IsNullOrWhiteSpace(label) ? "" : " " + label.Trim();
+        }
+
+        private static string Label(GameObject go)
+        {
+            Text label = go.GetComponentInChildren<Text>();
+            return label != null ? label.text : "";
+        }
+
+        private static bool UnderControl(GameObject go)
+        {
+            for (Transform t = go.transform.parent; t != null; t = t.parent)
+            {
+                if (t.GetComponent<Button>() != null || t.GetComponent<Toggle>() != null || t.GetComponent<InputField>() != null)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        private static IEnumerable<GameObject> Drawn()
+        {
+            foreach (GameObject root in UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.root.gameObject).Distinct().ToList())
+            {
+                foreach (GameObject go in Walk(root))
+                {
+                    yield return go;
+                }
+            }
+        }
+
+        private static IEnumerable<GameObject> Walk(GameObject go)
+        {
+            DialogueView dialogue = go.GetComponent<DialogueView>();
+            if (!go.activeInHierarchy || dialogue != null && !dialogue.isVisible)
+            {
+                yield break;
+            }
+            yield return go;
+            foreach (Transform child in go.transform)
+            {
+                foreach (GameObject g in Walk(child.gameObject))
+                {
+                    yield return g;
+                }
+            }
+        }
+    }
+
+    public static class Program
+    {
+        public static void Main(string[] args)
+        {
+            Game.Start();
+            Console.Write(Game.Screen());
+            string line;
+            while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
+            {
+                Console.Write(Game.Command(line));
+            }
+            Engine.Quit();
+        }
+    }
+}

@@ -1,0 +1,152 @@
+// The scenes the game loads, built as their scene files would be: the root objects with the game's own components,
+// their serialized fields set (Wiring gives the still-empty ones blank widgets, prefabs and data assets).
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+namespace LorroRa.Host
+{
+    public static class Scenes
+    {
+        /// <summary>The world regions, loaded additively by name (SceneTransitionController); nothing is built in them.</summary>
+        private static readonly string[] Regions =
+        {
+            "isle_of_druids", "sokara", "golnir", "great_steppes", "uttaku", "akatsurai", "feathered_lands", "violet_ocean"
+        };
+
+        public static void Register()
+        {
+            Wiring.Assets["GamebookManager.inkJSON"] = "Story/LorroRa";
+            Wiring.Compose[typeof(SoundManager)] = c =>
+            {
+                SoundManager sound = (SoundManager)c;
+                sound.efxSource = new List<AudioSource> { Child<AudioSource>(c, "efx0"), Child<AudioSource>(c, "efx1") };
+                sound.musicSource = Child<AudioSource>(c, "music");
+            };
+            Wiring.Compose[typeof(DialogueView)] = c =>
+            {
+                c.gameObject.AddComponent<Animator>();
+            };
+            Wiring.Compose[typeof(CursorManager)] = c => Set(c, "cursors", new Texture2D[System.Enum.GetValues(typeof(CursorType)).Length]);
+            Wiring.Compose[typeof(SkillView)] = c =>
+            {
+                c.gameObject.AddComponent<UnityEngine.UI.Image>();
+                Child<UnityEngine.UI.Image>(c, "border");
+            };
+            Wiring.Compose[typeof(DLCContainerView)] = c =>
+            {
+                Wiring.Wire(Child<AkatsuraiDLCSlotView>(c, "Akatsurai"));
+                Wiring.Wire(Child<FeatheredLandsiDLCSlotView>(c, "FeatheredLands"));
+                Wiring.Wire(Child<CastleOfLostSoulsDLCSlotView>(c, "CastleOfLostSouls"));
+            };
+            Wiring.After[typeof(MainMenuView)] = c =>
+            {
+                MainMenuView menu = (MainMenuView)c;
+                foreach (MainMenuButtonIDs id in System.Enum.GetValues(typeof(MainMenuButtonIDs)))
+                {
+                    menu.menuButtons.Add(c.transform.Find(id.ToString()).GetComponent<UnityEngine.UI.Button>());
+                }
+            };
+            Wiring.After[typeof(ExtrasView)] = c =>
+            {
+                foreach (GameObject tab in ((ExtrasView)c).tabContainers)
+                {
+                    tab.AddComponent<CanvasGroup>();
+                }
+            };
+            Wiring.Compose[typeof(LoaderView)] = c =>
+            {
+                Set(c, "frameRate", 0.2f);
+                Set(c, "frameCount", 4);
+                c.gameObject.AddComponent<LoaderFillAnimation>();
+            };
+
+            Engine.RegisterScene(0, "InputSelection", BuildInputSelection);
+            Engine.RegisterScene(1, "Menu", BuildMenu);
+            StoryScene.Register();
+            CombatScene.Register();
+            for (int i = 0; i < Regions.Length; i++)
+            {
+                Engine.RegisterScene(10 + i, Regions[i], () => { });
+            }
+        }
+
+        /// <summary>Scene 0: the input selection screen and the managers that live through every scene.</summary>
+        private static void BuildInputSelection()
+        {
+            GameObject settings = new GameObject("SettingsManager");
+            settings.AddComponent<SettingsManager>();
+            Wiring.Add(settings, typeof(SoundManager));
+            Wiring.Wire(settings.GetComponent<SoundManager>());
+            GameObject gamebook = new GameObject("GamebookManager");
+            gamebook.AddComponent<PlayerCharacter>();
+            Wiring.Wire(gamebook.AddComponent<GamebookManager>());
+            new GameObject("GameSaveManager").AddComponent<GameSaveManager>();
+            Wiring.Create<CursorManager>("CursorManager");
+            new GameObject("GalaxyManager").AddComponent<GalaxyManager>();
+            new GameObject("GogAchievementsManager").AddComponent<GogAchievementsManager>();
+            new GameObject("SteamAchievementsManager").AddComponent<SteamAchievementsManager>();
+            new GameObject("NintendoDLCManager").AddComponent<NintendoDLCManager>();
+            new GameObject("NintendoInputManager").AddComponent<NintendoInputManager>();
+            new GameObject("NintendoFileManager").AddComponent<NintendoFileManager>();
+            UIControllers<InputSelectionController>();
+        }
+
+        /// <summary>Scene 1: the main menu.</summary>
+        private static void BuildMenu()
+        {
+            UIControllers<MenuController>();
+        }
+
+        /// <summary>The UI canvas and the object tagged UIControllers that holds the scene's UIController.</summary>
+        private static T UIControllers<T>() where T : UIController
+        {
+            GameObject canvas = new GameObject("UICanvas");
+            canvas.tag = "UICanvas";
+            canvas.AddComponent<Canvas>();
+            new GameObject("EventSystem").AddComponent<EventSystem>();
+            GameObject controllers = new GameObject("UIControllers");
+            controllers.tag = "UIControllers";
+            controllers.AddComponent<SceneTransitionController>();
+            controllers.AddComponent<ModalController>();
+            T controller = controllers.AddComponent<T>();
+            Set(controller, "UICanvas", canvas.transform);
+            Set(controller, "canvas", canvas.transform);
+            Wiring.Wire(controllers.GetComponent<SceneTransitionController>());
+            Wiring.Wire(controllers.GetComponent<ModalController>());
+            Wiring.Wire(controller);
+            return controller;
+        }
+
+        private static T Child<T>(Component parent, string name) where T : Component
+        {
+            GameObject go = new GameObject(name);
+            go.transform.SetParent(parent.transform, false);
+            return go.AddComponent<T>();
+        }
+
+        /// <summary>A serialized field set as the inspector shows it.</summary>
+        public static void Set(Component c, string field, object value)
+        {
+            for (System.Type t = c.GetType(); t != null; t = t.BaseType)
+            {
+                System.Reflection.FieldInfo f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+                if (f != null)
+                {
+                    f.SetValue(c, value);
+                    return;
+                }
+            }
+        }
+    }
+
+    /// <summary>Stands in for the loader prefab's animation clip, which fills the loading bar while it shows.</summary>
+    public class LoaderFillAnimation : MonoBehaviour
+    {
+        private void Update()
+        {
+            UnityEngine.UI.Image fill = GetComponent<LoaderView>().fill;
+            fill.fillAmount = Mathf.Min(1f, fill.fillAmount + Time.deltaTime);
+        }
+    }
+}
