@@ -76,12 +76,18 @@ namespace LorroRa.Host
                 case "type":
                     string[] parts = arg.Split(new[] { ' ' }, 2);
                     GameObject field = Find(parts[0]);
+                    string value = parts.Length > 1 ? parts[1] : "";
+                    if (field != null && field.GetComponent<Slider>() is Slider slider)
+                    {
+                        slider.value = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
+                        break;
+                    }
                     InputField input = field != null ? field.GetComponent<InputField>() : null;
                     if (input == null)
                     {
                         return "no input field named " + parts[0] + "\n";
                     }
-                    input.text = parts.Length > 1 ? parts[1] : "";
+                    input.text = value;
                     input.onEndEdit.Invoke(input.text);
                     break;
                 case "wait":
@@ -123,6 +129,10 @@ namespace LorroRa.Host
                 {
                     screen.AppendLine("<" + go.name + "> " + input.text);
                 }
+                else if (go.GetComponent<Slider>() is Slider slider)
+                {
+                    screen.AppendLine("<" + go.name + "> " + slider.value.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture));
+                }
                 else if (go.GetComponent<Button>() is Button button)
                 {
                     screen.AppendLine("[" + go.name + "]" + Suffix(Label(go)) + (button.IsInteractable() ? "" : " (off)"));
@@ -150,7 +160,7 @@ namespace LorroRa.Host
         {
             for (Transform t = go.transform.parent; t != null; t = t.parent)
             {
-                if (t.GetComponent<Button>() != null || t.GetComponent<Toggle>() != null || t.GetComponent<InputField>() != null)
+                if (t.GetComponent<Button>() != null || t.GetComponent<Toggle>() != null || t.GetComponent<InputField>() != null || t.GetComponent<Slider>() != null)
                 {
                     return true;
                 }

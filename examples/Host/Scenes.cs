@@ -17,6 +17,21 @@ namespace LorroRa.Host
         public static void Register()
         {
             Wiring.Assets["GamebookManager.inkJSON"] = "Story/LorroRa";
+            Wiring.Assets["GamebookManager._questItems"] = "Data/QuestItems";
+            Wiring.Assets["GamebookManager._specialItems"] = "Data/SpecialItems";
+            Wiring.Assets["ItemList"] = "Data/Items";
+            Wiring.Assets["DiseaseList"] = "Data/Diseases";
+            Wiring.Assets["BuffList"] = "Data/Buffs";
+            Wiring.Assets["CurseList"] = "Data/Curses";
+            Wiring.Assets["SkillList"] = "Data/Skills";
+            Wiring.Assets["QuestList"] = "Data/Quests";
+            Wiring.Assets["CurrencyList"] = "Data/Currencies";
+            Wiring.Assets["AchievementList"] = "Data/Achievements";
+            Wiring.Assets["CharacterList"] = "Data/Characters";
+            Wiring.Assets["TutorialTipsList"] = "Data/TutorialTips";
+            Wiring.Assets["StatusEffectList"] = "Data/StatusEffects";
+            Wiring.Assets["PapyrusList"] = "Data/Papyri";
+            Wiring.Assets["CombatEncountersList"] = "Data/CombatEncounters";
             Wiring.Compose[typeof(SoundManager)] = c =>
             {
                 SoundManager sound = (SoundManager)c;
@@ -33,6 +48,30 @@ namespace LorroRa.Host
                 c.gameObject.AddComponent<UnityEngine.UI.Image>();
                 Child<UnityEngine.UI.Image>(c, "border");
             };
+            Wiring.After[typeof(DLCSlotView)] = c =>
+            {
+                UnityEngine.Object.DestroyImmediate(c.transform.Find("Purchase").gameObject);
+                UnityEngine.UI.Button store = Get<UnityEngine.UI.Button>(c, "isInActiveBtn");
+                store.name = c.name + "Store";
+                store.onClick.AddPersistentListener(c, "OnPurchaseButtonClick");
+                Get<UnityEngine.UI.Button>(c, "isActiveBtn").name = c.name + "Owned";
+            };
+            Wiring.Compose[typeof(SelectorLoopView)] = c => Child<UnityEngine.UI.Text>(c, "label");
+            Wiring.After[typeof(RadialMenuView)] = c =>
+            {
+                foreach (string button in new[] { "showInventory", "showSkills", "showStory", "showQuests", "showHelp", "showShipManifest" })
+                {
+                    Wiring.Wire(Wiring.Add(Get<UnityEngine.UI.Button>(c, button).gameObject, typeof(RadialButtonView)));
+                }
+            };
+            Wiring.After[typeof(ExtrasView)] = c =>
+            {
+                foreach (string prefab in new[] { "tipTitlePrefab", "tipTextPrefab", "achCategoryLabel" })
+                {
+                    Get<GameObject>(c, prefab).AddComponent<UnityEngine.UI.Text>();
+                }
+                Child<UnityEngine.UI.Text>(Get<GameObject>(c, "achCategoryLabel").transform, "progress");
+            };
             Wiring.Compose[typeof(DLCContainerView)] = c =>
             {
                 Wiring.Wire(Child<AkatsuraiDLCSlotView>(c, "Akatsurai"));
@@ -47,13 +86,7 @@ namespace LorroRa.Host
                     menu.menuButtons.Add(c.transform.Find(id.ToString()).GetComponent<UnityEngine.UI.Button>());
                 }
             };
-            Wiring.After[typeof(ExtrasView)] = c =>
-            {
-                foreach (GameObject tab in ((ExtrasView)c).tabContainers)
-                {
-                    tab.AddComponent<CanvasGroup>();
-                }
-            };
+
             Wiring.Compose[typeof(LoaderView)] = c =>
             {
                 Set(c, "frameRate", 0.2f);
@@ -79,7 +112,7 @@ namespace LorroRa.Host
             Wiring.Add(settings, typeof(SoundManager));
             Wiring.Wire(settings.GetComponent<SoundManager>());
             GameObject gamebook = new GameObject("GamebookManager");
-            gamebook.AddComponent<PlayerCharacter>();
+            Wiring.Wire(gamebook.AddComponent<PlayerCharacter>());
             Wiring.Wire(gamebook.AddComponent<GamebookManager>());
             new GameObject("GameSaveManager").AddComponent<GameSaveManager>();
             Wiring.Create<CursorManager>("CursorManager");
@@ -123,6 +156,20 @@ namespace LorroRa.Host
             GameObject go = new GameObject(name);
             go.transform.SetParent(parent.transform, false);
             return go.AddComponent<T>();
+        }
+
+        /// <summary>A serialized field as the inspector shows it.</summary>
+        public static T Get<T>(Component c, string field)
+        {
+            for (System.Type t = c.GetType(); t != null; t = t.BaseType)
+            {
+                System.Reflection.FieldInfo f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+                if (f != null)
+                {
+                    return (T)f.GetValue(c);
+                }
+            }
+            return default(T);
         }
 
         /// <summary>A serialized field set as the inspector shows it.</summary>

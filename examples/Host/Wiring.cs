@@ -205,7 +205,7 @@ namespace LorroRa.Host
         {
             if (type == typeof(GameObject))
             {
-                GameObject child = new GameObject(name);
+                GameObject child = new GameObject(name, typeof(CanvasGroup));
                 child.transform.SetParent(prefab ? Prefab(typeof(Transform)).transform : owner.transform, false);
                 return child;
             }
@@ -242,6 +242,10 @@ namespace LorroRa.Host
             if (type.Assembly == game)
             {
                 Wire(c);
+            }
+            else if (c is Button)
+            {
+                new GameObject("Text", typeof(Text)).transform.SetParent(go.transform, false);
             }
             return c;
         }
