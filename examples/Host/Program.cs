@@ -70,7 +70,7 @@ namespace LorroRa.Host
                     PointerEventData click = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
                     foreach (IPointerClickHandler handler in target.GetComponents<IPointerClickHandler>())
                     {
-                        handler.OnPointerClick(click);
+                        Logged(() => handler.OnPointerClick(click));
                     }
                     break;
                 case "type":
@@ -87,8 +87,11 @@ namespace LorroRa.Host
                     {
                         return "no input field named " + parts[0] + "\n";
                     }
-                    input.text = value;
-                    input.onEndEdit.Invoke(input.text);
+                    Logged(() =>
+                    {
+                        input.text = value;
+                        input.onEndEdit.Invoke(input.text);
+                    });
                     break;
                 case "wait":
                     Run(arg == "" ? 1f : float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture));
@@ -103,6 +106,21 @@ namespace LorroRa.Host
             }
             Run(0.5f);
             return Screen();
+        }
+
+        /// <summary>An exception in a script called by an input is logged and the game goes on, as in Unity.</summary>
+        private static void Logged(Action action)
+        {
+            try
+            {
+                action();
+            }
+            catch (Exception e)
+            {
+                Exception cause = e is System.Reflection.TargetInvocationException && e.InnerException != null ? e.InnerException : e;
+                Engine.Exceptions.Add(cause);
+                Debug.LogException(cause);
+            }
         }
 
         /// <summary>The active object with this name (or whose button reads this text), the last one drawn on top.</summary>

@@ -1,6 +1,7 @@
 // The scenes the game loads, built as their scene files would be: the root objects with the game's own components,
 // their serialized fields set (Wiring gives the still-empty ones blank widgets, prefabs and data assets).
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -72,6 +73,49 @@ namespace LorroRa.Host
                 }
                 Child<UnityEngine.UI.Text>(Get<GameObject>(c, "achCategoryLabel").transform, "progress");
             };
+            Wiring.Compose[typeof(CharacterCreationScreenView)] = c =>
+            {
+                CharacterCreationScreenView view = (CharacterCreationScreenView)c;
+                CharacterList list = Resources.Load<CharacterList>("Data/Characters");
+                foreach (Character character in list.characters)
+                {
+                    if (character.characterFigure.Length == 0)
+                    {
+                        character.characterFigure = new[] { Wiring.Prefab<CharacterFigure>(), Wiring.Prefab<CharacterFigure>() };
+                    }
+                }
+                view.characters = list.characters.ToArray();
+                int skills = list.characters[0].startingSkills.Length;
+                view.startingSkills = new SkillView[skills];
+                view.startingSkillsDesc = new UnityEngine.UI.Text[skills];
+                for (int i = 0; i < skills; i++)
+                {
+                    view.startingSkills[i] = Wiring.Create<SkillView>("startingSkill" + i, c.transform);
+                    view.startingSkillsDesc[i] = Child<UnityEngine.UI.Text>(c, "startingSkillDesc" + i);
+                }
+            };
+            Wiring.After[typeof(CharacterCreationScreenView)] = c =>
+            {
+                CharacterCreationScreenView view = (CharacterCreationScreenView)c;
+                view.profession.selectorOptions = view.characters.Select(character => character.profession).ToArray();
+                view.gender.selectorOptions = System.Enum.GetNames(typeof(Gender));
+                string[] difficulties = { "explorer", "adventurer", "classic", "ironman" };
+                for (int i = 0; i < difficulties.Length; i++)
+                {
+                    view.difficultyToggles[i].toggle.name = difficulties[i];
+                }
+                view.legacyToggle.toggle.name = "legacy";
+            };
+            Wiring.Compose[typeof(FrameHelper)] = c => ((FrameHelper)c).frames = new Sprite[System.Enum.GetValues(typeof(FrameType)).Length];
+            Wiring.Compose[typeof(CharacterFigure)] = c =>
+            {
+                Wiring.Create<CharacterFigurePlateView>("plate", c.transform);
+                c.gameObject.AddComponent<SpriteRenderer>();
+            };
+            Wiring.After[typeof(SceneTransitionController)] = c =>
+            {
+                ((SceneTransitionController)c).sceneTransitionPrefab.AddComponent<Animator>();
+            };
             Wiring.Compose[typeof(DLCContainerView)] = c =>
             {
                 Wiring.Wire(Child<AkatsuraiDLCSlotView>(c, "Akatsurai"));
@@ -128,6 +172,11 @@ namespace LorroRa.Host
         /// <summary>Scene 1: the main menu.</summary>
         private static void BuildMenu()
         {
+            Wiring.Create<FrameHelper>("FrameHelper");
+            Wiring.Create<CharacterController>("CharacterController").characterContainerViews = new[]
+            {
+                new GameObject("left").transform, new GameObject("centre").transform, new GameObject("right").transform
+            };
             UIControllers<MenuController>();
         }
 

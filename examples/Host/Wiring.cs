@@ -247,6 +247,12 @@ namespace LorroRa.Host
             {
                 new GameObject("Text", typeof(Text)).transform.SetParent(go.transform, false);
             }
+            else if (c is InputField input)
+            {
+                GameObject placeholder = new GameObject("Placeholder", typeof(Text));
+                placeholder.transform.SetParent(go.transform, false);
+                input.placeholder = placeholder.GetComponent<Text>();
+            }
             return c;
         }
 
