@@ -56,7 +56,12 @@ namespace LorroRa.Host
                 case "button":
                     Input.PressButton(arg);
                     break;
+                case "axis":
+                    string[] axis = arg.Split(' ');
+                    Input.SetAxis(axis[0], float.Parse(axis[axis.Length - 1], System.Globalization.CultureInfo.InvariantCulture));
+                    break;
                 case "click":
+                case "rclick":
                     GameObject target = Find(arg);
                     if (target == null)
                     {
@@ -67,7 +72,10 @@ namespace LorroRa.Host
                     {
                         return arg + " can't be clicked now\n";
                     }
-                    PointerEventData click = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
+                    PointerEventData click = new PointerEventData(EventSystem.current)
+                    {
+                        button = words[0].ToLowerInvariant() == "rclick" ? PointerEventData.InputButton.Right : PointerEventData.InputButton.Left
+                    };
                     foreach (IPointerClickHandler handler in target.GetComponents<IPointerClickHandler>())
                     {
                         Logged(() => handler.OnPointerClick(click));
@@ -80,6 +88,15 @@ namespace LorroRa.Host
                     if (field != null && field.GetComponent<Slider>() is Slider slider)
                     {
                         slider.value = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
+                        break;
+                    }
+                    if (field != null && field.GetComponent<TMPro.TMP_InputField>() is TMPro.TMP_InputField area)
+                    {
+                        if (!area.IsInteractable())
+                        {
+                            return parts[0] + " can't be typed into now\n";
+                        }
+                        area.text = value;
                         break;
                     }
                     InputField input = field != null ? field.GetComponent<InputField>() : null;
@@ -98,11 +115,19 @@ namespace LorroRa.Host
                     return Screen();
                 case "screen":
                     return Screen();
+                case "hex":
+                case "hover":
+                    string miss = CombatScene.Hex(arg, words[0].ToLowerInvariant() == "hex");
+                    if (miss != null)
+                    {
+                        return miss;
+                    }
+                    break;
                 case "quit":
                     Application.Quit();
                     return "";
                 default:
-                    return "commands: key K, button B, click NAME, type FIELD TEXT, wait [S], screen, quit\n";
+                    return "commands: key K, button B, axis NAME VALUE, click NAME, rclick NAME, type FIELD TEXT, hex X Y, hover X Y, wait [S], screen, quit\n";
             }
             Run(0.5f);
             return Screen();
@@ -143,6 +168,10 @@ namespace LorroRa.Host
                 {
                     screen.AppendLine("(" + (toggle.isOn ? "x" : " ") + ") " + go.name + Suffix(Label(go)));
                 }
+                else if (go.GetComponent<TMPro.TMP_InputField>() is TMPro.TMP_InputField area)
+                {
+                    screen.AppendLine("<" + go.name + "> " + area.text);
+                }
                 else if (go.GetComponent<InputField>() is InputField input)
                 {
                     screen.AppendLine("<" + go.name + "> " + input.text);
@@ -157,9 +186,10 @@ namespace LorroRa.Host
                 }
                 else if (text != null && text.enabled && !string.IsNullOrWhiteSpace(text.text) && !UnderControl(go))
                 {
-                    screen.AppendLine(text.text.Trim());
+                    screen.AppendLine(System.Text.RegularExpressions.Regex.Replace(text.text, "</?(color|b|i|size)[^>]*>", "").Trim());
                 }
             }
+            screen.Append(CombatScene.Board());
             return screen.ToString();
         }
 
@@ -200,7 +230,8 @@ namespace LorroRa.Host
         private static IEnumerable<GameObject> Walk(GameObject go)
         {
             DialogueView dialogue = go.GetComponent<DialogueView>();
-            if (!go.activeInHierarchy || dialogue != null && !dialogue.isVisible)
+            CanvasGroup group = go.GetComponent<CanvasGroup>();
+            if (!go.activeInHierarchy || dialogue != null && !dialogue.isVisible || group != null && group.alpha <= 0f)
             {
                 yield break;
             }
@@ -219,6 +250,10 @@ namespace LorroRa.Host
     {
         public static void Main(string[] args)
         {
+            if (args.Contains("--pad"))
+            {
+                Input.SetJoystickNames("Xbox Controller");
+            }
             Game.Start();
             Console.Write(Game.Screen());
             string line;

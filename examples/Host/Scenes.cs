@@ -106,6 +106,12 @@ namespace LorroRa.Host
                 }
                 view.legacyToggle.toggle.name = "legacy";
             };
+            Wiring.Compose[typeof(LoadGameTab)] = c =>
+            {
+                LoadGameTab tab = (LoadGameTab)c;
+                tab.toggle = c.GetComponent<UnityEngine.UI.Toggle>();
+                tab.toggle.onValueChanged.AddPersistentListener(c, "OnTabClick", c);
+            };
             Wiring.Compose[typeof(FrameHelper)] = c => ((FrameHelper)c).frames = new Sprite[System.Enum.GetValues(typeof(FrameType)).Length];
             Wiring.Compose[typeof(CharacterFigure)] = c =>
             {

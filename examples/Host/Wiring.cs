@@ -31,10 +31,14 @@ namespace LorroRa.Host
         /// <summary>What a prefab of this type holds that refers to its wired parts (lists of its buttons...).</summary>
         public static readonly Dictionary<Type, Action<Component>> After = new Dictionary<Type, Action<Component>>();
 
+        /// <summary>Forgets the prefabs and what the scenes registered, for a fresh start.</summary>
         public static void Reset()
         {
             prefabs = null;
             prefabCache.Clear();
+            Assets.Clear();
+            Compose.Clear();
+            After.Clear();
         }
 
         /// <summary>A prefab asset: kept under an inactive holder that survives scene loads.</summary>
@@ -283,6 +287,15 @@ namespace LorroRa.Host
                     button = go.AddComponent<Button>();
                 }
                 button.onClick.AddPersistentListener(c, m.Name);
+            }
+            MethodInfo tabClick = c.GetType().GetMethod("OnTabButtonClick", new[] { typeof(GameObject) });
+            FieldInfo tabs = c.GetType().GetField("tabs");
+            if (tabClick != null && tabs != null && tabs.GetValue(c) is Toggle[] toggles)
+            {
+                foreach (Toggle tab in toggles)
+                {
+                    tab.onValueChanged.AddPersistentListener(c, tabClick.Name, tab.gameObject);
+                }
             }
         }
 

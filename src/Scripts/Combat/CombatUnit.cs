@@ -616,7 +616,7 @@ namespace LorroRa
         IEnumerator RangedDefend(Unit other)
         {
             yield return new WaitForSeconds(0.02f);
-            Defend(other, other.AttackFactor);
+            Defend(other, other.GetComponent<CombatUnit>().GetAttackFactor());
         }
         #endregion
 

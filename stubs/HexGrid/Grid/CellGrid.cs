@@ -5,7 +5,7 @@
 //   with no living unit; when the numbers wrap a new round starts (rounds count from 0).
 // - Sides decide the game: it is over when the human side (units of HumanPlayers) or the AI side (units of the other
 //   players) has no unit left. GameEnded is raised once.
-// - Start: LevelLoading at once; a frame later (after the HUD views have run Start and subscribed) the grid gathers its
+// - Start: a frame later (after the HUD views have run Start and subscribed), LevelLoading, then the grid gathers its
 //   players, cells and the units of every IUnitGenerator on its object, then LevelLoadingDone (the game spawns the
 //   enemies there), then GameStarted, the first unit's turn and round 0.
 using System;
@@ -101,11 +101,11 @@ public class CellGrid : MonoBehaviour
 
     private IEnumerator Start()
     {
-        LevelLoading?.Invoke(this, EventArgs.Empty);
-
-        // the HUD views subscribe to LevelLoadingDone and GameStarted in their Start
+        // the HUD views set themselves up (the announcement that LevelLoading plays) and subscribe to LevelLoadingDone
+        // and GameStarted in their Start
         yield return null;
 
+        LevelLoading?.Invoke(this, EventArgs.Empty);
         Initialize();
         LevelLoadingDone?.Invoke(this, EventArgs.Empty);
         StartGame();

@@ -150,7 +150,7 @@ namespace UnityEngine
             set { m_Color = value; }
         }
 
-        // The sprite's bounds placed at the object's position and scale.
+        // The sprite's bounds placed at the object's position, rotation and scale (world axis-aligned, as Unity's).
         public override Bounds bounds
         {
             get
@@ -161,9 +161,11 @@ namespace UnityEngine
                 }
                 Bounds local = m_Sprite.bounds;
                 Vector3 scale = transform.localScale;
-                Vector3 center = transform.position + Vector3.Scale(local.center, scale);
-                Vector3 size = Vector3.Scale(local.size, scale);
-                return new Bounds(center, new Vector3(Mathf.Abs(size.x), Mathf.Abs(size.y), Mathf.Abs(size.z)));
+                Quaternion rotation = transform.rotation;
+                Vector3 center = transform.position + rotation * Vector3.Scale(local.center, scale);
+                Vector3 x = rotation * new Vector3(local.size.x * scale.x, 0f, 0f);
+                Vector3 y = rotation * new Vector3(0f, local.size.y * scale.y, 0f);
+                return new Bounds(center, new Vector3(Mathf.Abs(x.x) + Mathf.Abs(y.x), Mathf.Abs(x.y) + Mathf.Abs(y.y), Mathf.Abs(x.z) + Mathf.Abs(y.z)));
             }
         }
     }

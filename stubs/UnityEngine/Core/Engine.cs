@@ -35,6 +35,7 @@ namespace UnityEngine
         private static readonly List<Action> pendingLoads = new List<Action>();
         private static readonly Dictionary<string, MethodInfo> methodCache = new Dictionary<string, MethodInfo>();
         private static int deferDepth;
+        private static readonly PlayerLoopContext mainThread = new PlayerLoopContext();
 
         internal static readonly SceneData DontDestroyOnLoadScene = new SceneData { name = "DontDestroyOnLoad", buildIndex = -1, isLoaded = true };
         internal static SceneData ActiveScene = new SceneData { name = "", buildIndex = -1, isLoaded = true };
@@ -62,6 +63,7 @@ namespace UnityEngine
         public static void RunFrame(float deltaTime)
         {
             Time.Advance(deltaTime);
+            System.Threading.SynchronizationContext.SetSynchronizationContext(mainThread);
             foreach (MonoBehaviour mb in LiveBehaviours().Where(b => !b.started).ToList())
             {
                 if (IsLive(mb) && !mb.started)
@@ -77,6 +79,7 @@ namespace UnityEngine
                     SendMessage(mb, "Update");
                 }
             }
+            mainThread.RunPosted();
             foreach (Invocation inv in invocations.Where(i => i.time <= Time.time).ToList())
             {
                 invocations.Remove(inv);
@@ -148,12 +151,14 @@ namespace UnityEngine
             invocations.Clear();
             destroyQueue.Clear();
             pendingLoads.Clear();
+            mainThread.Discard();
             loadedScenes.Clear();
             Exceptions.Clear();
             QuitRequested = false;
             ActiveScene = new SceneData { name = "", buildIndex = -1, isLoaded = true };
             Time.Reset();
             Input.EndFrame();
+            Resources.Forget();
         }
 
         internal static void Register(GameObject go)
@@ -258,9 +263,18 @@ namespace UnityEngine
             }
             if (obj is GameObject go)
             {
+                Deactivate(go); // as Unity: the whole tree is disabled (OnDisable) before any of it is destroyed
                 foreach (Transform child in go.transform.children.ToList())
                 {
                     DestroyNow(child.gameObject);
+                }
+                // as Unity: every component is disabled before any is destroyed (OnDisable may still use its siblings)
+                foreach (Component c in go.components.ToList())
+                {
+                    if (c is MonoBehaviour mb)
+                    {
+                        DisableComponent(mb);
+                    }
                 }
                 foreach (Component c in go.components.ToList())
                 {
@@ -547,6 +561,54 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>As Unity's UnitySynchronizationContext: an await in a script resumes on the main thread, in the next frame.</summary>
+    internal sealed class PlayerLoopContext : System.Threading.SynchronizationContext
+    {
+        private readonly List<KeyValuePair<System.Threading.SendOrPostCallback, object>> posted = new List<KeyValuePair<System.Threading.SendOrPostCallback, object>>();
+
+        public override void Post(System.Threading.SendOrPostCallback d, object state)
+        {
+            lock (posted)
+            {
+                posted.Add(new KeyValuePair<System.Threading.SendOrPostCallback, object>(d, state));
+            }
+        }
+
+        public override void Send(System.Threading.SendOrPostCallback d, object state)
+        {
+            d(state);
+        }
+
+        internal void Discard()
+        {
+            lock (posted)
+            {
+                posted.Clear();
+            }
+        }
+
+        internal void RunPosted()
+        {
+            List<KeyValuePair<System.Threading.SendOrPostCallback, object>> now;
+            lock (posted)
+            {
+                now = posted.ToList();
+                posted.Clear();
+            }
+            foreach (KeyValuePair<System.Threading.SendOrPostCallback, object> p in now)
+            {
+                try
+                {
+                    p.Key(p.Value);
+                }
+                catch (Exception e)
+                {
+                    Engine.LogException(e);
+                }
+            }
+        }
+    }
+
     public class YieldInstruction
     {
     }
@@ -559,6 +621,7 @@ namespace UnityEngine
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object waiting;
         internal float resumeTime;
+        internal int waitFrame;
         internal bool done;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
@@ -572,6 +635,7 @@ namespace UnityEngine
         internal void Wait(object instruction)
         {
             waiting = instruction;
+            waitFrame = Time.frameCount;
             if (instruction is WaitForSeconds w)
             {
                 resumeTime = Time.time + w.seconds;
@@ -605,7 +669,7 @@ namespace UnityEngine
                 case AsyncOperation op:
                     return op.isDone;
                 default:
-                    return true;
+                    return Time.frameCount > waitFrame;
             }
         }
     }

@@ -432,6 +432,12 @@ namespace UnityEngine
     {
         private static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
 
+        internal static void Forget()
+        {
+            loaded.Clear();
+            JsonUtility.assetPaths.Clear();
+        }
+
         /// <summary>The repo's Resources/ folder: LORRORA_RESOURCES, else the nearest Resources/ above the program.</summary>
         public static string Root
         {

@@ -1,5 +1,6 @@
 // Stand-in for Unity's Transform and RectTransform: the hierarchy (parent, children, sibling order, Find), with
-// positions, rotations and sizes kept as plain values (no matrices, no layout).
+// positions, rotations and sizes kept as plain values (no matrices, no layout); a parent's rotation turns its children's
+// positions (not their scale).
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -53,8 +54,8 @@ namespace UnityEngine
 
         public Vector3 position
         {
-            get { return parentTransform == null ? m_LocalPosition : parentTransform.position + m_LocalPosition; }
-            set { m_LocalPosition = parentTransform == null ? value : value - parentTransform.position; }
+            get { return parentTransform == null ? m_LocalPosition : parentTransform.position + parentTransform.rotation * m_LocalPosition; }
+            set { m_LocalPosition = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * (value - parentTransform.position); }
         }
 
         public Quaternion localRotation

@@ -21,19 +21,25 @@ namespace UnityEngine.Events
         {
             public Object target;
             public string methodName;
+            public Object argument;
         }
 
-        /// <summary>A call set in the inspector (the host's scene builders set them as the scene files would).</summary>
-        public void AddPersistentListener(Object target, string methodName)
+        /// <summary>A call set in the inspector, with no argument or an object one (the host's scene builders set them
+        /// as the scene files would).</summary>
+        public void AddPersistentListener(Object target, string methodName, Object argument = null)
         {
-            m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName });
+            m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName, argument = argument });
         }
 
         protected void InvokePersistentCalls()
         {
             foreach (PersistentCall call in m_PersistentCalls.ToArray())
             {
-                if (call.target)
+                if (call.target && call.argument)
+                {
+                    call.target.GetType().GetMethod(call.methodName, new[] { call.argument.GetType() }).Invoke(call.target, new object[] { call.argument });
+                }
+                else if (call.target)
                 {
                     call.target.GetType().GetMethod(call.methodName, Type.EmptyTypes).Invoke(call.target, null);
                 }

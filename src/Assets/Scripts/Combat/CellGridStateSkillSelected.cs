@@ -327,8 +327,10 @@ public class CellGridStateSkillSelected : CellGridState
         {
             _cellGrid.NearestTargetCell = _cellsInRange[_cellsInRange.Count / 2];
         }
-
-        _cellGrid.NearestTargetCell = _unit.Cell;
+        else
+        {
+            _cellGrid.NearestTargetCell = _unit.Cell;
+        }
 
     }
 

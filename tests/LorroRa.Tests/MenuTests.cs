@@ -1,0 +1,155 @@
+using System.IO;
+using System.Linq;
+using LorroRa.Host;
+using UnityEngine;
+using Xunit;
+
+namespace LorroRa.Tests
+{
+    /// <summary>The jobs of scenes 0 and 1, run from the start as a player types them.</summary>
+    [Collection("Engine")]
+    public class MenuTests : System.IDisposable
+    {
+        public MenuTests()
+        {
+            foreach (string file in Directory.GetFiles(Application.persistentDataPath))
+            {
+                File.Delete(file);
+            }
+            PlayerPrefs.DeleteAll();
+            Game.Start();
+        }
+
+        public void Dispose()
+        {
+            Engine.Reset();
+        }
+
+        private static void NewGame(string name)
+        {
+            Game.Command("click NewGame");
+            Game.Command("type nameInput " + name);
+            Game.Command("click classic");
+            Game.Command("click Create");
+            Game.Run(6f);
+        }
+
+        [Fact]
+        public void LaunchShowsTheMenuWithItsVersionAndNoResume()
+        {
+            Assert.True(MenuController.Instance != null);
+            string screen = Game.Screen();
+            Assert.Contains("Version: " + Application.version, screen);
+            Assert.Contains("[ResumeGame] (off)", screen);
+        }
+
+        [Fact]
+        public void NewGameSendsTheCharacterToInkStoresAResumeSaveAndOpensTheStory()
+        {
+            NewGame("Aldric");
+
+            Assert.True(StoryController.Instance != null);
+            GamebookManager gm = GamebookManager.Instance;
+            Assert.Equal("Aldric", gm.character.name);
+            Assert.Equal("warrior", gm.character.profession.ToString().ToLowerInvariant());
+            Assert.NotNull(GameSaveManager.Instance.Storage.FindResumeSave());
+        }
+
+        [Fact]
+        public void CreatingWithoutADifficultyIsRefused()
+        {
+            Game.Command("click NewGame");
+            string screen = Game.Command("click Create");
+
+            Assert.Contains("Veuillez sélectionner le niveau de difficulté", screen);
+            Game.Run(3f);
+            Assert.True(StoryController.Instance == null);
+            Assert.Null(GameSaveManager.Instance.Storage.FindResumeSave());
+        }
+
+        [Fact]
+        public void ResumeLoadsTheLastGameAfterARestart()
+        {
+            NewGame("Aldric");
+            Game.Start();
+
+            Assert.DoesNotContain("[ResumeGame] (off)", Game.Screen());
+            Game.Command("click ResumeGame");
+            Game.Run(6f);
+            Assert.True(StoryController.Instance != null);
+            Assert.Equal("Aldric", GamebookManager.Instance.character.name);
+        }
+
+        [Fact]
+        public void OptionsApplyIsSavedAndReadBackAtTheNextStart()
+        {
+            Game.Command("click Options");
+            Game.Command("type musicVolume 0.8");
+            Game.Command("click Apply");
+            Game.Start();
+
+            Assert.Equal(0.8f, SettingsManager.Instance.Settings.musicVolume, 3);
+        }
+
+        [Fact]
+        public void ASaveIsDeletedOnlyWhenTheConfirmationIsAnsweredYes()
+        {
+            NewGame("Aldric");
+            GameSave save = GameSaveManager.Instance.Storage.FindResumeSave();
+            save.isResume = false;
+            save.location = "sokara";
+            GameSaveManager.Instance.StoreGameSaves();
+            Game.Start();
+            Game.Command("click LoadGame");
+            Game.Command("click Aldric");
+
+            Game.Command("click deleteBtn");
+            Game.Command("click NON");
+            Assert.NotNull(GameSaveManager.Instance.Storage.FindGameSaveByID(save.guid));
+            Game.Command("click deleteBtn");
+            Game.Command("click OUI");
+            Assert.Null(GameSaveManager.Instance.Storage.FindGameSaveByID(save.guid));
+        }
+
+        [Fact]
+        public void ExtrasListTheAchievementsAndTipsAndResetTheTips()
+        {
+            LocalStorage.SetTip("hint_welcome");
+            string screen = Game.Command("click Extras");
+            Assert.Contains("Création du personnage", screen);
+            Assert.Matches(@"0/\d+ \(0%\)", screen);
+
+            Game.Command("click tabs1");
+            Game.Command("click resetTipsBtn");
+            Game.Command("click OUI");
+            Game.Run(1f);
+            Assert.False(LocalStorage.IsTipShown("hint_welcome"));
+        }
+
+        [Fact]
+        public void EveryDlcShowsAsNotOwnedAndItsStoreButtonGivesTheStoreAddress()
+        {
+            string screen = Game.Screen();
+            foreach (string dlc in new[] { "Akatsurai", "FeatheredLands", "CastleOfLostSouls" })
+            {
+                Assert.Contains("[" + dlc + "Store]", screen);
+                Assert.DoesNotContain("[" + dlc + "Owned]", screen);
+            }
+            StringWriter console = new StringWriter();
+            TextWriter previous = System.Console.Out;
+            System.Console.SetOut(console);
+            Game.Command("click AkatsuraiStore");
+            System.Console.SetOut(previous);
+            Assert.Contains("[open https://www.gog.com/", console.ToString());
+        }
+
+        [Fact]
+        public void CancelAsksToQuitAndYesEndsTheProgram()
+        {
+            Game.Command("button Cancel");
+            Game.Command("click OUI");
+
+            Assert.True(Engine.QuitRequested);
+        }
+    }
+}
