@@ -147,6 +147,7 @@ namespace LorroRa.Host
             Engine.RegisterScene(0, "InputSelection", BuildInputSelection);
             Engine.RegisterScene(1, "Menu", BuildMenu);
             StoryScene.Register();
+            InventoryViews.Register();
             CombatScene.Register();
             for (int i = 0; i < Regions.Length; i++)
             {
