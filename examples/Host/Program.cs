@@ -152,9 +152,15 @@ namespace LorroRa.Host
         public static GameObject Find(string name)
         {
             List<GameObject> all = Drawn().ToList();
+            // a modal on top takes the clicks: its blocker covers what is under it
+            ModalView modal = all.Select(go => go.GetComponent<ModalView>()).LastOrDefault(m => m != null);
+            if (modal != null)
+            {
+                all = all.Where(go => go.transform.IsChildOf(modal.transform)).ToList();
+            }
             return all.LastOrDefault(go => string.Equals(go.name, name, StringComparison.OrdinalIgnoreCase) && go.GetComponent<IPointerClickHandler>() != null)
                 ?? all.LastOrDefault(go => string.Equals(go.name, name, StringComparison.OrdinalIgnoreCase))
-                ?? all.LastOrDefault(go => go.GetComponent<IPointerClickHandler>() != null && string.Equals(Label(go), name, StringComparison.OrdinalIgnoreCase));
+                ?? all.LastOrDefault(go => go.GetComponent<IPointerClickHandler>() != null && string.Equals(Label(go).Trim(), name, StringComparison.OrdinalIgnoreCase));
         }
 
         /// <summary>The active texts, buttons, toggles and fields, in drawing order.</summary>

@@ -22,7 +22,7 @@ namespace LorroRa.Host
             foreach (Type type in new[] { typeof(AnnouncementView), typeof(ContextMenuView), typeof(TutorialArrowView),
                 typeof(MiniAnnouncementView), typeof(JoystickView), typeof(SkipButtonView), typeof(StoryTextContainerView),
                 typeof(UIOverlayView), typeof(TooltipView), typeof(MinimapView), typeof(ChoiceView), typeof(MerchantDialogueView),
-                typeof(MerchantView), typeof(CargoView), typeof(MinimapSpriteView), typeof(MessageView), typeof(MiniFrameView) })
+                typeof(MerchantView), typeof(CargoView), typeof(MinimapSpriteView), typeof(MessageView) })
             {
                 Wiring.Compose[type] = Chain(type, c => Add<CanvasGroup>(c));
             }
@@ -81,7 +81,10 @@ namespace LorroRa.Host
                 }
                 // what the pad selects (hidden on an empty loot slot)
                 Add<UISelectable>(Child<Selectable>(slot, "select"));
-                Child<ItemIconLabel>(slot, "item");
+                if (!(slot is ConsumableItemSlotView))
+                {
+                    Child<ItemIconLabel>(slot, "item");
+                }
             });
 
             // A scroll view's content; the story's scroll view and the world map's
@@ -136,8 +139,8 @@ namespace LorroRa.Host
             After<StoryView>(c =>
             {
                 // the big chest: the chest with twice its slots
-                StoryLootChestView chest = Field<StoryLootChestView>(c, "lootChestPrafab");
-                if (Field<StoryLootChestView>(c, "lootChestBigPrafab") == chest)
+                StoryLootChestView chest = Scenes.Get<StoryLootChestView>(c, "lootChestPrafab");
+                if (Scenes.Get<StoryLootChestView>(c, "lootChestBigPrafab") == chest)
                 {
                     StoryLootChestView big = UnityEngine.Object.Instantiate(chest, chest.transform.parent);
                     big.name = "StoryLootChestBig";
@@ -149,7 +152,7 @@ namespace LorroRa.Host
                     Scenes.Set(c, "lootChestBigPrafab", big);
                 }
                 c.scrollView.storyView = c;
-                Add<VerticalLayoutGroup>(Field<GameObject>(c, "choiceGroupContainer"));
+                Add<VerticalLayoutGroup>(Scenes.Get<GameObject>(c, "choiceGroupContainer"));
             });
             Compose<TutorialModalView>(c => c.CanTurnOff = false);
             After<TutorialModalView>(c => Rewire(c, c.confirmButton, "OnConfirmationButtonClick"));
@@ -227,12 +230,33 @@ namespace LorroRa.Host
             // The codewords' grid of cells
             After<CodewordsView>(c =>
             {
-                Transform grid = Field<Transform>(c, "codewordsContainer");
+                Transform grid = Scenes.Get<Transform>(c, "codewordsContainer");
                 for (int i = 0; i < CodewordCells; i++)
                 {
-                    Child<Text>(grid, "cell" + i);
+                    Child<Text>(grid, "codeword" + i).gameObject.AddComponent<HeldCodewordMark>();
                 }
             });
+
+            // The quest log: a list of the regions' quests (a region's toggle, then a toggle for each quest) and the quest's page
+            After<QuestsLogView>(c =>
+            {
+                c.questsDatabase.Add(Resources.Load<QuestList>("Data/Quests"));
+                Add<Text>(c.rewardsText);
+                Add<Text>(c.rewardsShards);
+                Add<Outline>(c.questStatus);
+                Rewire(c, c.trackButton, "OnTrackQuestButtonClick");
+                Rewire(c, c.untrackButton, "OnUnTrackQuestButtonClick");
+                c.trackButton.GetComponentInChildren<Text>(true).text = "SUIVRE";
+                c.untrackButton.GetComponentInChildren<Text>(true).text = "NE PLUS SUIVRE";
+            });
+            Compose<QuestUIContainer>(c => Widget<Toggle>(c, "location"));
+            After<QuestUIContainer>(c => Rewire(c, c.GetComponentInChildren<Toggle>(true), "OnQuestParentLocationTogglePointerClick"));
+            Compose<QuestToggleView>(c =>
+            {
+                Toggle toggle = (Toggle)Wiring.Add(c.gameObject, typeof(Toggle));
+                toggle.onValueChanged.AddPersistentListener(c, "OnTabButtonClick", c.gameObject);
+            });
+            After<QuestToggleView>(c => Rewire(c, c.GetComponent<Toggle>(), "OnQuestTogglePointerClick"));
 
             // The item's context menu: its buttons call its On...Click
             After<ContextMenuView>(c =>
@@ -240,7 +264,7 @@ namespace LorroRa.Host
                 foreach ((string action, string label) in new[] { ("Sell", "Vendre"), ("Drop", "Jeter"), ("Equip", "Équiper"), ("Consume", "Consommer"),
                     ("Use", "Utiliser"), ("Enchant", "Enchanter"), ("Unequip", "Retirer"), ("Learn", "Apprendre"), ("Transfer", "Transférer") })
                 {
-                    Button button = Field<Button>(c, action.ToLowerInvariant());
+                    Button button = Scenes.Get<Button>(c, action.ToLowerInvariant());
                     Rewire(c, button, "On" + action + "ItemClick");
                     button.GetComponentInChildren<Text>(true).text = label;
                 }
@@ -257,7 +281,7 @@ namespace LorroRa.Host
             });
             Compose<CharacterFigure>(c => c.portraitsList = Enumerable.Range(0, 4).Select(i => NamedSprite("portrait" + i)).ToArray());
 
-            After<ForgeView>(c => Add<ParticleSystem>(Field<GameObject>(c, "vfx")));
+            After<ForgeView>(c => Add<ParticleSystem>(Scenes.Get<GameObject>(c, "vfx")));
             Compose<GamepadCameraScroll>(c => Add<SpriteRenderer>(c).sprite = Sprite.Create(null, new Rect(0f, 0f, 1000f, 1000f), new Vector2(0.5f, 0.5f)));
 
             Engine.RegisterScene(3, "Story", Build);
@@ -311,6 +335,7 @@ namespace LorroRa.Host
             StoryController story = controllers.AddComponent<StoryController>();
             TooltipController tooltips = controllers.AddComponent<TooltipController>();
             Scenes.Set(story, "UICanvas", canvas.transform);
+            story.isMapFunctional = true;
             ControlPanelView controlPanel = Wiring.Prefab<ControlPanelView>();
             Scenes.Set(story, "controlPanelPrefab", new[] { controlPanel.transform, controlPanel.transform });
             // The dialogues the controller instantiates from their prefabs (a prefab for each device type)
@@ -478,7 +503,7 @@ namespace LorroRa.Host
         }
 
         /// <summary>The prefab's own button for this On...Click (in place of the one Wiring made for it).</summary>
-        private static void Rewire(Component c, Button button, string method)
+        private static void Rewire(Component c, Selectable button, string method)
         {
             Transform made = c.transform.Find(Wiring.ButtonName(method));
             if (made == null || made == button.transform)
@@ -486,7 +511,14 @@ namespace LorroRa.Host
                 return;
             }
             UnityEngine.Object.DestroyImmediate(made.gameObject);
-            button.onClick.AddPersistentListener(c, method);
+            if (button is Toggle toggle)
+            {
+                toggle.onValueChanged.AddPersistentListener(c, method);
+            }
+            else
+            {
+                ((Button)button).onClick.AddPersistentListener(c, method);
+            }
         }
 
         /// <summary>A component of the game that the prefab holds on the same object, wired.</summary>
@@ -517,20 +549,6 @@ namespace LorroRa.Host
             go.transform.SetParent(parent.transform, false);
             return (T)Wiring.Add(go, typeof(T));
         }
-
-        private static T Field<T>(Component c, string name)
-        {
-            for (Type t = c.GetType(); t != null; t = t.BaseType)
-            {
-                System.Reflection.FieldInfo f = t.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public
-                    | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
-                if (f != null)
-                {
-                    return (T)f.GetValue(c);
-                }
-            }
-            return default(T);
-        }
     }
 
     /// <summary>Stands in for a slot's item icon, which the text screen can't show: the slot's name and its item's.</summary>
@@ -547,6 +565,20 @@ namespace LorroRa.Host
         private void LateUpdate()
         {
             GetComponent<Text>().text = slot != null && slot.Item != null ? slot.name + ": " + slot.Item.name : "";
+        }
+    }
+
+    /// <summary>Stands in for the green of a held codeword in the codewords' grid, which the text screen can't show: the
+    /// cell's box is ticked while its text is green.</summary>
+    [RequireComponent(typeof(Text))]
+    public class HeldCodewordMark : Toggle
+    {
+        private static readonly Color held = new Color32(104, 181, 99, 255);
+
+        private void LateUpdate()
+        {
+            interactable = false;
+            isOn = GetComponent<Text>().color == held;
         }
     }
 }

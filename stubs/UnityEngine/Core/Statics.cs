@@ -221,7 +221,7 @@ namespace UnityEngine
         LeftArrow = 276,
         F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
         LeftControl = 306,
-        Mouse0 = 323,
+        Mouse0 = 323, Mouse1, Mouse2,
         Joystick1Button0 = 350,
         Joystick1Button1 = 351
     }
