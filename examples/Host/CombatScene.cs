@@ -43,9 +43,9 @@ namespace LorroRa.Host
             "GreenBuff", "Lightning", "LiquidExplosionWater", "MagicCharge", "MusicalNotes", "MusicalNotesBad", "Nova",
             "OilExplosion", "OpportunityAttack", "PoisonExplosion", "PurpleShield", "ShadowExplosion", "Shield", "Slash",
             "Smoke", "SpinRed", "StarsExplosion", "Stunned", "TrailingLight", "YellowAura", "YellowBuff", "YellowShield",
-            "Heal", "Poison", "Punch", "Bite", "Claw", "sword", "dagger", "axe", "mace"
+            "Heal", "Poison", "Punch", "Bite", "Claw", "sword", "dagger"
         };
-        private static readonly string[] Projectiles = { "PoisonMissle", "FrostMissile", "FireballMissile", "OilMissle", "arrows", "bolts" };
+        private static readonly string[] Projectiles = { "PoisonMissle", "FrostMissile", "FireballMissile", "OilMissle", "arrows" };
 
         public static void Register()
         {
@@ -80,10 +80,8 @@ namespace LorroRa.Host
             });
             Chain(Wiring.Compose, typeof(UnitHighlighter), c =>
             {
-                if (c.GetComponent<SpriteRenderer>() == null)
-                {
-                    c.gameObject.AddComponent<SpriteRenderer>().sprite = Blank("figure");
-                }
+                SpriteRenderer figure = Ensure<SpriteRenderer>(c);
+                figure.sprite = figure.sprite ?? Blank("figure");
             });
             Chain(Wiring.Compose, typeof(CharacterFigure), c =>
             {
@@ -122,21 +120,18 @@ namespace LorroRa.Host
                 Wiring.Wire(bar.GetComponent<ConsumableBarDialogueView>());
             });
             Chain(Wiring.After, typeof(CombatLogView), c => Scenes.Get<GameObject>(c, "combatLogEntryPrefab").AddComponent<Text>());
-            Chain(Wiring.Compose, typeof(TooltipActionPointsView), c => c.gameObject.AddComponent<CanvasGroup>());
-            Chain(Wiring.Compose, typeof(TurnOrderEntryView), c => c.gameObject.AddComponent<CanvasGroup>());
-            Chain(Wiring.Compose, typeof(ActiveTurnIconView), c => c.gameObject.AddComponent<CanvasGroup>());
+            Chain(Wiring.Compose, typeof(TooltipActionPointsView), c => Ensure<CanvasGroup>(c));
+            Chain(Wiring.Compose, typeof(TurnOrderEntryView), c => Ensure<CanvasGroup>(c));
+            Chain(Wiring.Compose, typeof(ActiveTurnIconView), c => Ensure<CanvasGroup>(c));
             Chain(Wiring.Compose, typeof(MiniFrameView), c =>
             {
-                c.gameObject.AddComponent<CanvasGroup>();
-                c.gameObject.AddComponent<LayoutElement>();
+                Ensure<CanvasGroup>(c);
+                Ensure<LayoutElement>(c);
             });
             Chain(Wiring.Compose, typeof(CombatAnnouncementView), c =>
             {
-                if (c.GetComponent<Animator>() == null)
-                {
-                    c.gameObject.AddComponent<Animator>();
-                }
-                c.gameObject.AddComponent<CanvasGroup>();
+                Ensure<Animator>(c);
+                Ensure<CanvasGroup>(c);
                 c.gameObject.AddComponent<CombatAnnouncementClips>();
             });
             Chain(Wiring.Compose, typeof(JoystickButton), c =>
@@ -186,7 +181,7 @@ namespace LorroRa.Host
                     add.gameObject.AddComponent<InfoTextView>();
                 }
             });
-            Chain(Wiring.Compose, typeof(TutorialArrowView), c => c.gameObject.AddComponent<CanvasGroup>());
+            Chain(Wiring.Compose, typeof(TutorialArrowView), c => Ensure<CanvasGroup>(c));
             Chain(Wiring.Compose, typeof(GamepadController), c => c.gameObject.AddComponent<SpriteRenderer>().sprite = Blank("cursor"));
             Chain(Wiring.Compose, typeof(VFXManager), c =>
             {
@@ -268,6 +263,7 @@ namespace LorroRa.Host
                 Wiring.Wire(c);
             }
             hovered = null;
+            hoveredCell = null;
         }
 
         /// <summary>The CellGrid object: the hexes FLHexGridGenerator laid out in the editor, the players, the units placed
@@ -339,8 +335,11 @@ namespace LorroRa.Host
             GameObject slot = new GameObject(name);
             slot.transform.SetParent(bar.transform, false);
             SkillView icon = Child<SkillView>(slot.transform, "Icon");
-            icon.gameObject.AddComponent<Image>();
-            Child<Image>(icon.transform, "Border");
+            Ensure<Image>(icon);
+            if (icon.GetComponentsInChildren<Image>().Length < 2)
+            {
+                Child<Image>(icon, "Border");
+            }
             Child<SkillActiveView>(slot.transform, "Active");
             Child<SkillErrorView>(slot.transform, "Error");
             Child<CooldownView>(slot.transform, "Cooldown").gameObject.AddComponent<Image>();
@@ -368,6 +367,12 @@ namespace LorroRa.Host
             return sprite;
         }
 
+        /// <summary>The component the prefab holds on the object (added unless another scene's builder gave it already).</summary>
+        private static T Ensure<T>(Component c) where T : Component
+        {
+            return c.GetComponent<T>() ?? c.gameObject.AddComponent<T>();
+        }
+
         /// <summary>A root object of the scene with the component (and what Wiring.Compose gives that type).</summary>
         private static T Root<T>(string name) where T : Component
         {
@@ -392,6 +397,7 @@ namespace LorroRa.Host
         // ---- the host's mouse over the board, and its view of it -------------------------------------------------------
 
         private static MonoBehaviour hovered;
+        private static Cell hoveredCell;
 
         /// <summary>Moves the mouse over the hex at offset coordinates "X Y" (onto the unit standing there, whose figure is in
         /// front of the hex) and clicks unless only hovering; returns what went wrong, or null.</summary>
@@ -409,13 +415,15 @@ namespace LorroRa.Host
             }
             Cell cell = grid.GetCellByCoordinates(x, y);
             MonoBehaviour target = (MonoBehaviour)grid.Units.FirstOrDefault(u => u != null && u.Cell == cell) ?? cell;
-            if (target != hovered)
+            if (target != hovered || cell != hoveredCell)
             {
+                // the mouse leaves what it was over (a unit that walked away from under it included)
                 if (hovered != null)
                 {
                     Send(hovered, "OnMouseExit");
                 }
                 hovered = target;
+                hoveredCell = cell;
                 Send(target, "OnMouseEnter");
             }
             if (click)
@@ -475,7 +483,7 @@ namespace LorroRa.Host
                 }
                 board.AppendLine();
             }
-            board.AppendLine("(* accessible  + chemin  o sous le curseur  ! à portée d'attaque  : à portée du sort  @ cible  # obstacle  ^ piège  ~ huile)");
+            board.AppendLine("(* accessible  + chemin  o sous le curseur (souris ou manette)  ! à portée d'attaque  : à portée du sort  @ cible  # obstacle  ^ piège  ~ huile)");
             foreach (Unit unit in grid.Units.Where(u => u != null))
             {
                 CombatUnit combatUnit = unit as CombatUnit;
@@ -528,11 +536,16 @@ namespace LorroRa.Host
                     case 8: mark = "o"; break;
                 }
             }
+            if (CombatController.Instance != null && CombatController.Instance.IsGamepadCursorActive()
+                && CombatController.Instance.GetGamepadCursorPosition() == cell.transform.position)
+            {
+                mark = "o";
+            }
             return ("[" + content + mark + "]").PadRight(9);
         }
     }
 
-    /// <summary>Shows a slot's item icon as the item's name (and how many), the text stand-in for the picture.</summary>
+    /// <summary>Shows a slot's item icon as the item's name, the text stand-in for the picture.</summary>
     public class ItemSlotLabel : MonoBehaviour
     {
         private void LateUpdate()
