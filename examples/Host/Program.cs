@@ -180,7 +180,7 @@ namespace LorroRa.Host
                 }
                 else if (go.GetComponent<InputField>() is InputField input)
                 {
-                    screen.AppendLine("<" + go.name + "> " + input.text);
+                    screen.AppendLine("<" + go.name + "> " + (input.text == "" && input.placeholder is Text hint ? "(" + hint.text + ")" : input.text));
                 }
                 else if (go.GetComponent<Slider>() is Slider slider)
                 {

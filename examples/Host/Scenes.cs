@@ -105,6 +105,19 @@ namespace LorroRa.Host
                     view.difficultyToggles[i].toggle.name = difficulties[i];
                 }
                 view.legacyToggle.toggle.name = "legacy";
+                foreach (string selector in new[] { "profession", "prop1", "prop2", "prop3", "prop4" })
+                {
+                    Transform arrows = Get<SelectorLoopView>(c, selector).transform;
+                    arrows.Find("RightArrow").name = selector + "Right";
+                    arrows.Find("LeftArrow").name = selector + "Left";
+                }
+                view.gender.incBtn.name = "genderNext";
+                view.gender.decBtn.name = "genderPrevious";
+                view.gender.incBtn.onClick.AddPersistentListener(view.gender, "OnRightArrowButtonClick");
+                view.gender.decBtn.onClick.AddPersistentListener(view.gender, "OnLeftArrowButtonClick");
+                Object.DestroyImmediate(view.gender.transform.Find("RightArrow").gameObject);
+                Object.DestroyImmediate(view.gender.transform.Find("LeftArrow").gameObject);
+                c.gameObject.AddComponent<CharacterCreationAnimation>();
             };
             Wiring.Compose[typeof(LoadGameTab)] = c =>
             {
@@ -239,6 +252,44 @@ namespace LorroRa.Host
                     f.SetValue(c, value);
                     return;
                 }
+            }
+        }
+    }
+
+    /// <summary>Stands in for the character creation screen's animator controller: idle once shown; an arrow of the
+    /// profession or gender selector plays a slide, whose clip event calls OnSlideAnimationComplete, as the prefab's
+    /// arrows and clips do.</summary>
+    public class CharacterCreationAnimation : MonoBehaviour
+    {
+        private float slideEnd = -1f;
+
+        private void Start()
+        {
+            CharacterCreationScreenView view = GetComponent<CharacterCreationScreenView>();
+            view.profession.transform.Find("professionRight").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() => view.OnProfessionSelectorClick("right"));
+            view.profession.transform.Find("professionLeft").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() => view.OnProfessionSelectorClick("left"));
+            view.gender.incBtn.onClick.AddListener(view.OnGenderSelectorClick);
+            view.gender.decBtn.onClick.AddListener(view.OnGenderSelectorClick);
+        }
+
+        private void Update()
+        {
+            CharacterCreationScreenView view = GetComponent<CharacterCreationScreenView>();
+            Animator animator = GetComponent<Animator>();
+            string state = view.GetCurrentAnimationState();
+            if (slideEnd < 0f && (state == "right" || state == "left" || state == "fadeout"))
+            {
+                slideEnd = Time.time + 0.3f;
+            }
+            else if (slideEnd >= 0f && Time.time >= slideEnd)
+            {
+                slideEnd = -1f;
+                animator.Play("CharCreateIdleShown");
+                view.OnSlideAnimationComplete();
+            }
+            else if (slideEnd < 0f && view.isVisible && state != "CharCreateIdleShown")
+            {
+                animator.Play("CharCreateIdleShown");
             }
         }
     }
