@@ -1,5 +1,5 @@
 // Stand-in for Unity's Animator: no state machine and no curves, but it remembers its parameters (triggers, bools,
-// floats) and its current state, so the game and tests can read them back. The current state is the one last passed
+// floats) and its current state, which the game reads back. The current state is the one last passed
 // to Play, else the last trigger set (at first a state named ""); GetCurrentAnimatorClipInfo reports it as one clip
 // of that name.
 using System.Collections.Generic;
@@ -38,20 +38,12 @@ namespace UnityEngine
         }
 
         // Reads a bool or a trigger that was set.
-        public bool GetBool(string name)
-        {
-            return parameters.TryGetValue(name, out object value) && value is bool b && b;
-        }
 
         public void SetFloat(string name, float value)
         {
             parameters[name] = value;
         }
 
-        public float GetFloat(string name)
-        {
-            return parameters.TryGetValue(name, out object value) && value is float f ? f : 0f;
-        }
 
         public void Play(string stateName)
         {

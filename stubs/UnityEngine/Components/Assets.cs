@@ -146,20 +146,12 @@ namespace UnityEngine
             floats[name] = value;
         }
 
-        public float GetFloat(string name)
-        {
-            return floats.TryGetValue(name, out float value) ? value : 0f;
-        }
 
         public void SetColor(string name, Color value)
         {
             colors[name] = value;
         }
 
-        public Color GetColor(string name)
-        {
-            return colors.TryGetValue(name, out Color value) ? value : default(Color);
-        }
     }
 
     public class TextAsset : Object
@@ -199,13 +191,6 @@ namespace UnityEngine
             get { return m_Length; }
         }
 
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-        {
-            AudioClip clip = new AudioClip();
-            clip.name = name;
-            clip.m_Length = frequency > 0 ? (float)lengthSamples / frequency : 0f;
-            return clip;
-        }
     }
 
     public class AnimationClip : Object

@@ -117,20 +117,8 @@ namespace UnityEngine.UI
             return m_Navigation.mode == Navigation.Mode.Explicit ? m_Navigation.selectOnUp : null;
         }
 
-        public virtual Selectable FindSelectableOnDown()
-        {
-            return m_Navigation.mode == Navigation.Mode.Explicit ? m_Navigation.selectOnDown : null;
-        }
 
-        public virtual Selectable FindSelectableOnLeft()
-        {
-            return m_Navigation.mode == Navigation.Mode.Explicit ? m_Navigation.selectOnLeft : null;
-        }
 
-        public virtual Selectable FindSelectableOnRight()
-        {
-            return m_Navigation.mode == Navigation.Mode.Explicit ? m_Navigation.selectOnRight : null;
-        }
 
         public virtual void OnSelect(BaseEventData eventData)
         {
@@ -141,7 +129,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Button : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class ButtonClickedEvent : UnityEvent
@@ -174,13 +162,9 @@ namespace UnityEngine.UI
             Press();
         }
 
-        public virtual void OnSubmit(BaseEventData eventData)
-        {
-            Press();
-        }
     }
 
-    public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Toggle : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class ToggleEvent : UnityEvent<bool>
@@ -280,10 +264,6 @@ namespace UnityEngine.UI
             InternalToggle();
         }
 
-        public virtual void OnSubmit(BaseEventData eventData)
-        {
-            InternalToggle();
-        }
     }
 
     public class ToggleGroup : UIBehaviour
