@@ -171,7 +171,7 @@ namespace LorroRa
             {
                 await Task.Yield(); // prevent freezing of the app
             }
-            StoryController.Instance.OnMapChoiceTriggered(FindPortEntryKnotByCityName(HarbourCity));
+            StoryController.Instance.GetStoryView().UpdateStoryPath(FindPortEntryKnotByCityName(HarbourCity));
         }
 
         private string FindPortEntryKnotByCityName(string cityName)
