@@ -190,6 +190,13 @@ namespace LorroRa.Host
                 {
                     screen.AppendLine("[" + go.name + "]" + Suffix(Label(go)) + (button.IsInteractable() ? "" : " (off)"));
                 }
+                else if (go.transform.parent == null && go.GetComponent<SpriteRenderer>() is SpriteRenderer landmark && go.scene.buildIndex >= 10)
+                {
+                    if (landmark.color.a > 0f)
+                    {
+                        screen.AppendLine("(map) " + go.name);
+                    }
+                }
                 else if (text != null && text.enabled && !string.IsNullOrWhiteSpace(text.text) && !UnderControl(go))
                 {
                     screen.AppendLine(System.Text.RegularExpressions.Regex.Replace(text.text, "</?(color|b|i|size)[^>]*>", "").Trim());

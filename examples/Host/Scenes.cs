@@ -166,6 +166,7 @@ namespace LorroRa.Host
             {
                 Engine.RegisterScene(10 + i, Regions[i], () => { });
             }
+            Engine.RegisterScene(11, "sokara", BuildSokara);
         }
 
         /// <summary>Scene 0: the input selection screen and the managers that live through every scene.</summary>
@@ -187,6 +188,17 @@ namespace LorroRa.Host
             new GameObject("NintendoInputManager").AddComponent<NintendoInputManager>();
             new GameObject("NintendoFileManager").AddComponent<NintendoFileManager>();
             UIControllers<InputSelectionController>();
+        }
+
+        /// <summary>The Sokara region: its landmarks on the world map, shown or hidden by the story's progress.</summary>
+        private static void BuildSokara()
+        {
+            new GameObject("HighKingSeat").AddComponent<HighKingSeatView>();
+            new GameObject("RimeWaterLake").AddComponent<RimeWaterLakeView>();
+            new GameObject("ShadarCastleRuins").AddComponent<ShadarCastleRuinsView>();
+            new GameObject("ShadarCastleRebuilt").AddComponent<ShadarCastleRebuiltView>();
+            new GameObject("BeladaiCamp").AddComponent<BeladaiCampView>();
+            new GameObject("MysteryIsle").AddComponent<MysteryIsleView>();
         }
 
         /// <summary>Scene 1: the main menu.</summary>

@@ -733,5 +733,19 @@ namespace LorroRa.Tests
             Assert.DoesNotContain("Akatsurai", screen);
             Assert.DoesNotContain("VioletOcean", screen);
         }
+
+        [Fact]
+        public void TheWorldsLandmarksFollowTheStory()
+        {
+            string before = Game.Screen();
+            Assert.Contains("(map) ShadarCastleRuins", before);
+            Assert.DoesNotContain("(map) ShadarCastleRebuilt", before);
+
+            GoTo("yellowport.explore");
+            string after = Game.Command("click Aider les maçons qui rebâtissent le château de Shadar");
+
+            Assert.Contains("(map) ShadarCastleRebuilt", after);
+            Assert.DoesNotContain("(map) ShadarCastleRuins", after);
+        }
     }
 }
