@@ -439,7 +439,7 @@ namespace UnityEngine
                     continue;
                 }
                 object current = top.Current;
-                if (current is IEnumerator nested && !(current is CustomYieldInstruction))
+                if (current is IEnumerator nested)
                 {
                     c.stack.Push(nested);
                     continue;
@@ -465,11 +465,6 @@ namespace UnityEngine
         internal static void CancelInvokes(MonoBehaviour target, string method)
         {
             invocations.RemoveAll(i => i.target == (object)target && (method == null || i.method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour target, string method)
-        {
-            return invocations.Any(i => i.target == (object)target && i.method == method);
         }
 
         // ---- scenes ------------------------------------------------------------------------------------------------
@@ -640,10 +635,6 @@ namespace UnityEngine
             {
                 resumeTime = Time.time + w.seconds;
             }
-            else if (instruction is WaitForSecondsRealtime r)
-            {
-                resumeTime = Time.unscaledTime + r.waitTime;
-            }
             else if (instruction == null)
             {
                 resumeTime = Time.time;
@@ -660,10 +651,6 @@ namespace UnityEngine
             {
                 case WaitForSeconds _:
                     return Time.time >= resumeTime;
-                case WaitForSecondsRealtime _:
-                    return Time.unscaledTime >= resumeTime;
-                case CustomYieldInstruction custom:
-                    return !custom.keepWaiting;
                 case Coroutine other:
                     return other.done;
                 case AsyncOperation op:
@@ -684,78 +671,12 @@ namespace UnityEngine
         }
     }
 
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        public float waitTime { get; set; }
-        private readonly float until;
-
-        public WaitForSecondsRealtime(float time)
-        {
-            waitTime = time;
-            until = Time.unscaledTime + time;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return Time.unscaledTime < until; }
-        }
-    }
-
     public sealed class WaitForEndOfFrame : YieldInstruction
     {
     }
 
     public sealed class WaitForFixedUpdate : YieldInstruction
     {
-    }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-
-        public object Current
-        {
-            get { return null; }
-        }
-
-        public bool MoveNext()
-        {
-            return keepWaiting;
-        }
-
-        public virtual void Reset()
-        {
-        }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-
-        public WaitUntil(Func<bool> predicate)
-        {
-            this.predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return !predicate(); }
-        }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            this.predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return predicate(); }
-        }
     }
 
     public class AsyncOperation : YieldInstruction

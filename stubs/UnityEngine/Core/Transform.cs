@@ -76,12 +76,6 @@ namespace UnityEngine
             set { rotation = Quaternion.Euler(value); }
         }
 
-        public Vector3 localEulerAngles
-        {
-            get { return m_LocalRotation.eulerAngles; }
-            set { m_LocalRotation = Quaternion.Euler(value); }
-        }
-
         public Vector3 localScale
         {
             get { return m_LocalScale; }
@@ -215,17 +209,9 @@ namespace UnityEngine
 
     public sealed class RectTransform : Transform
     {
-        public enum Axis
-        {
-            Horizontal,
-            Vertical
-        }
-
         [SerializeField] private Vector2 m_AnchoredPosition;
         [SerializeField] private Vector2 m_SizeDelta = new Vector2(100f, 100f);
         [SerializeField] private Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
-        [SerializeField] private Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
-        [SerializeField] private Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
 
         public Vector2 anchoredPosition
         {
@@ -245,18 +231,6 @@ namespace UnityEngine
             set { m_Pivot = value; }
         }
 
-        public Vector2 anchorMin
-        {
-            get { return m_AnchorMin; }
-            set { m_AnchorMin = value; }
-        }
-
-        public Vector2 anchorMax
-        {
-            get { return m_AnchorMax; }
-            set { m_AnchorMax = value; }
-        }
-
         public Rect rect
         {
             get { return new Rect(-m_Pivot.x * m_SizeDelta.x, -m_Pivot.y * m_SizeDelta.y, m_SizeDelta.x, m_SizeDelta.y); }
@@ -270,18 +244,6 @@ namespace UnityEngine
             fourCornersArray[1] = p + new Vector3(r.xMin, r.yMax, 0f);
             fourCornersArray[2] = p + new Vector3(r.xMax, r.yMax, 0f);
             fourCornersArray[3] = p + new Vector3(r.xMax, r.yMin, 0f);
-        }
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            if (axis == Axis.Horizontal)
-            {
-                m_SizeDelta.x = size;
-            }
-            else
-            {
-                m_SizeDelta.y = size;
-            }
         }
     }
 }
