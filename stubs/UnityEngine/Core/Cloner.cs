@@ -154,6 +154,12 @@ namespace UnityEngine
                 return map.TryGetValue(o, out Object mapped) ? mapped : o;
             }
             Type type = value.GetType();
+            if (type.IsValueType && SerializedFields(type).Any(f => typeof(Object).IsAssignableFrom(f.FieldType)))
+            {
+                // a boxed copy of a struct that holds references (a Selectable's Navigation links): re-pointed too
+                CopyFields(value, value, map);
+                return value;
+            }
             if (type.IsValueType || value is string)
             {
                 return value;

@@ -157,7 +157,7 @@ namespace UnityEngine
             QuitRequested = false;
             ActiveScene = new SceneData { name = "", buildIndex = -1, isLoaded = true };
             Time.Reset();
-            Input.EndFrame();
+            Input.Reset();
             Resources.Forget();
         }
 

@@ -226,7 +226,10 @@ namespace UnityEngine
         private static readonly HashSet<KeyCode> keysHeld = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> keysUp = new HashSet<KeyCode>();
         private static readonly HashSet<string> buttonsDown = new HashSet<string>();
+        private static readonly HashSet<string> buttonsHeld = new HashSet<string>();
         private static readonly HashSet<string> buttonsUp = new HashSet<string>();
+        private static readonly HashSet<KeyCode> keysKept = new HashSet<KeyCode>();
+        private static readonly HashSet<string> buttonsKept = new HashSet<string>();
         private static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         private static string[] joysticks = new string[0];
 
@@ -239,7 +242,22 @@ namespace UnityEngine
 
         public static bool anyKey
         {
-            get { return keysHeld.Count > 0 || buttonsDown.Count > 0; }
+            get { return keysHeld.Count > 0 || buttonsHeld.Count > 0; }
+        }
+
+        // Unity's default Input Manager: the keys that also drive these buttons and axes.
+        private static readonly Dictionary<string, KeyCode> buttonKeys = new Dictionary<string, KeyCode>
+        {
+            { "Cancel", KeyCode.Escape }, { "Submit", KeyCode.Return }
+        };
+        private static readonly Dictionary<string, KeyCode[]> axisKeys = new Dictionary<string, KeyCode[]>
+        {
+            { "Horizontal", new[] { KeyCode.LeftArrow, KeyCode.RightArrow } }, { "Vertical", new[] { KeyCode.DownArrow, KeyCode.UpArrow } }
+        };
+
+        private static bool ByKey(string buttonName, HashSet<KeyCode> keys)
+        {
+            return buttonKeys.TryGetValue(buttonName, out KeyCode key) && keys.Contains(key);
         }
 
         public static bool GetKeyDown(KeyCode key)
@@ -254,22 +272,26 @@ namespace UnityEngine
 
         public static bool GetButtonDown(string buttonName)
         {
-            return buttonsDown.Contains(buttonName);
+            return buttonsDown.Contains(buttonName) || ByKey(buttonName, keysDown);
         }
 
         public static bool GetButton(string buttonName)
         {
-            return buttonsDown.Contains(buttonName);
+            return buttonsHeld.Contains(buttonName) || ByKey(buttonName, keysHeld);
         }
 
         public static bool GetButtonUp(string buttonName)
         {
-            return buttonsUp.Contains(buttonName);
+            return buttonsUp.Contains(buttonName) || ByKey(buttonName, keysUp);
         }
 
         public static float GetAxis(string axisName)
         {
-            return axes.TryGetValue(axisName, out float v) ? v : 0f;
+            if (axes.TryGetValue(axisName, out float v))
+            {
+                return v;
+            }
+            return axisKeys.TryGetValue(axisName, out KeyCode[] keys) ? (keysHeld.Contains(keys[1]) ? 1f : 0f) - (keysHeld.Contains(keys[0]) ? 1f : 0f) : 0f;
         }
 
         public static bool GetMouseButtonDown(int button)
@@ -303,6 +325,39 @@ namespace UnityEngine
         public static void PressButton(string buttonName)
         {
             buttonsDown.Add(buttonName);
+            buttonsHeld.Add(buttonName);
+        }
+
+        /// <summary>Host input: a key (a KeyCode name) or else a button pressed next frame and held until released.</summary>
+        public static void Hold(string name)
+        {
+            if (Enum.TryParse(name, true, out KeyCode key))
+            {
+                keysKept.Add(key);
+                PressKey(key);
+            }
+            else
+            {
+                buttonsKept.Add(name);
+                PressButton(name);
+            }
+        }
+
+        /// <summary>Host input: a held key or button let go; it is up during the next frame.</summary>
+        public static void Release(string name)
+        {
+            if (!Enum.TryParse(name, true, out KeyCode key))
+            {
+                buttonsKept.Remove(name);
+                if (buttonsHeld.Remove(name))
+                {
+                    buttonsUp.Add(name);
+                }
+            }
+            else if (keysKept.Remove(key) && keysHeld.Remove(key))
+            {
+                keysUp.Add(key);
+            }
         }
 
         /// <summary>Host input: an axis value held for the next frame.</summary>
@@ -320,13 +375,21 @@ namespace UnityEngine
         internal static void EndFrame()
         {
             keysUp.Clear();
-            keysUp.UnionWith(keysHeld);
+            keysUp.UnionWith(keysHeld.Except(keysKept));
             keysDown.Clear();
-            keysHeld.Clear();
+            keysHeld.IntersectWith(keysKept);
             buttonsUp.Clear();
-            buttonsUp.UnionWith(buttonsDown);
+            buttonsUp.UnionWith(buttonsHeld.Except(buttonsKept));
             buttonsDown.Clear();
+            buttonsHeld.IntersectWith(buttonsKept);
             axes.Clear();
+        }
+
+        internal static void Reset()
+        {
+            keysKept.Clear();
+            buttonsKept.Clear();
+            EndFrame();
         }
     }
 

@@ -1,7 +1,10 @@
 // Stand-in for Unity's UnityEngine.EventSystems: UIBehaviour, the EventSystem's current selection (sending
-// OnDeselect/OnSelect to the handlers on the old and new selected objects, as Unity does), the event data types and
-// the handler interfaces. No input module and no raycasters: nothing is ever under the pointer.
+// OnDeselect/OnSelect to the handlers on the old and new selected objects, as Unity does), the smallest step of the
+// standalone input module (the axes move the selection along the navigation, Submit presses it), the event data types
+// and the handler interfaces. No raycasters: nothing is ever under the pointer.
 using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.UI;
 
 namespace UnityEngine.EventSystems
 {
@@ -39,6 +42,7 @@ namespace UnityEngine.EventSystems
 
         [System.NonSerialized] private GameObject m_CurrentSelected;
         [System.NonSerialized] private bool m_SelectionGuard;
+        [System.NonSerialized] private Vector2 m_LastMove;
 
         // Unity: the first enabled EventSystem.
         public static EventSystem current
@@ -116,6 +120,38 @@ namespace UnityEngine.EventSystems
             finally
             {
                 m_SelectionGuard = false;
+            }
+        }
+
+        // The smallest step of Unity's StandaloneInputModule, which the current EventSystem runs each frame: a new push of
+        // the Horizontal or Vertical axis past the dead zone (0.6) moves the selection along the selected Selectable's
+        // navigation (no repeat while held); Submit sends OnSubmit to the selected object.
+        private void Update()
+        {
+            if (current != this)
+            {
+                return;
+            }
+            Vector2 move = new Vector2(Input.GetAxis("Horizontal"), Input.GetAxis("Vertical"));
+            bool push = move.sqrMagnitude >= 0.36f && move.x * m_LastMove.x + move.y * m_LastMove.y <= 0f;
+            m_LastMove = move;
+            Selectable selected = Handlers<Selectable>(m_CurrentSelected).FirstOrDefault();
+            if (push && selected != null)
+            {
+                Selectable next = Mathf.Abs(move.x) > Mathf.Abs(move.y)
+                    ? (move.x > 0f ? selected.FindSelectableOnRight() : selected.FindSelectableOnLeft())
+                    : (move.y > 0f ? selected.FindSelectableOnUp() : selected.FindSelectableOnDown());
+                if (next != null && next.IsActive())
+                {
+                    SetSelectedGameObject(next.gameObject);
+                }
+            }
+            else if (Input.GetButtonDown("Submit"))
+            {
+                foreach (ISubmitHandler handler in Handlers<ISubmitHandler>(m_CurrentSelected))
+                {
+                    handler.OnSubmit(new BaseEventData(this));
+                }
             }
         }
 
@@ -244,6 +280,11 @@ namespace UnityEngine.EventSystems
     public interface IDeselectHandler : IEventSystemHandler
     {
         void OnDeselect(BaseEventData eventData);
+    }
+
+    public interface ISubmitHandler : IEventSystemHandler
+    {
+        void OnSubmit(BaseEventData eventData);
     }
 
 }

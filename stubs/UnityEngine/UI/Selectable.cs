@@ -1,6 +1,6 @@
 // Stand-in for Unity's UnityEngine.UI selectables (Selectable with Navigation, Button, Toggle, ToggleGroup): state and
 // events only. interactable honours parent CanvasGroups as Unity's does; Select() goes through EventSystem.current;
-// clicks and submits reach onClick / isOn as in Unity. No visual transitions.
+// clicks and submits reach onClick / isOn as in Unity; navigation finds the next selectable. No visual transitions.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -111,14 +111,48 @@ namespace UnityEngine.UI
             system.SetSelectedGameObject(gameObject);
         }
 
-        // Explicit navigation only: the automatic mode needs screen positions, which there are none of here.
         public virtual Selectable FindSelectableOnUp()
         {
-            return m_Navigation.mode == Navigation.Mode.Explicit ? m_Navigation.selectOnUp : null;
+            return FindSelectable(m_Navigation.selectOnUp, -1, Navigation.Mode.Vertical);
         }
 
+        public virtual Selectable FindSelectableOnDown()
+        {
+            return FindSelectable(m_Navigation.selectOnDown, 1, Navigation.Mode.Vertical);
+        }
 
+        public virtual Selectable FindSelectableOnLeft()
+        {
+            return FindSelectable(m_Navigation.selectOnLeft, -1, Navigation.Mode.Horizontal);
+        }
 
+        public virtual Selectable FindSelectableOnRight()
+        {
+            return FindSelectable(m_Navigation.selectOnRight, 1, Navigation.Mode.Horizontal);
+        }
+
+        // The explicit link as set; in the automatic (or that axis's) mode the nearest active, interactable sibling
+        // Selectable that way, the siblings' order standing in for the screen positions there are none of here.
+        private Selectable FindSelectable(Selectable link, int step, Navigation.Mode axis)
+        {
+            if (m_Navigation.mode == Navigation.Mode.Explicit)
+            {
+                return link;
+            }
+            if ((m_Navigation.mode & axis) == 0 || transform.parent == null)
+            {
+                return null;
+            }
+            for (int i = transform.GetSiblingIndex() + step; i >= 0 && i < transform.parent.childCount; i += step)
+            {
+                Selectable next = transform.parent.GetChild(i).GetComponent<Selectable>();
+                if (next != null && next.IsActive() && next.IsInteractable() && next.navigation.mode != Navigation.Mode.None)
+                {
+                    return next;
+                }
+            }
+            return null;
+        }
 
         public virtual void OnSelect(BaseEventData eventData)
         {
@@ -129,7 +163,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Button : Selectable, IPointerClickHandler
+    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
     {
         [Serializable]
         public class ButtonClickedEvent : UnityEvent
@@ -162,9 +196,13 @@ namespace UnityEngine.UI
             Press();
         }
 
+        public virtual void OnSubmit(BaseEventData eventData)
+        {
+            Press();
+        }
     }
 
-    public class Toggle : Selectable, IPointerClickHandler
+    public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
     {
         [Serializable]
         public class ToggleEvent : UnityEvent<bool>
@@ -264,6 +302,10 @@ namespace UnityEngine.UI
             InternalToggle();
         }
 
+        public virtual void OnSubmit(BaseEventData eventData)
+        {
+            InternalToggle();
+        }
     }
 
     public class ToggleGroup : UIBehaviour
