@@ -148,6 +148,7 @@ namespace LorroRa
             var _okButton = CreateModalButtonView("OK");
             _okButton.onClick.AddListener(() => { this.OnButtonClick(cancelEvent); });
             buttons.Add(_okButton);
+            events.Add(cancelEvent);
 
             // Joystick specific.
             SetJoystickButtonsActive();
@@ -170,12 +171,14 @@ namespace LorroRa
             var _positiveButton = CreateModalButtonView("OUI");
             _positiveButton.onClick.AddListener(() => { this.OnButtonClick(yesEvent); });
             buttons.Add(_positiveButton);
+            events.Add(yesEvent);
 
             // Instantiate display button prefab.
             // Register no action.
             var _negativeButton = CreateModalButtonView("NON");
             _negativeButton.onClick.AddListener(() => { this.OnButtonClick(noEvent); });
             buttons.Add(_negativeButton);
+            events.Add(noEvent);
 
             // Joystick specific.
             SetJoystickButtonsActive();
