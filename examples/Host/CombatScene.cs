@@ -343,7 +343,20 @@ namespace LorroRa.Host
             Child<SkillActiveView>(slot.transform, "Active");
             Child<SkillErrorView>(slot.transform, "Error");
             Child<CooldownView>(slot.transform, "Cooldown").gameObject.AddComponent<Image>();
-            Child<UISelectable>(slot.transform, "Selectable").gameObject.AddComponent<Selectable>();
+            Selectable selectable = Child<UISelectable>(slot.transform, "Selectable").gameObject.AddComponent<Selectable>();
+            if (index > 0)
+            {
+                // the slots' left and right links along the bar
+                Selectable left = bar.transform.GetChild(slot.transform.GetSiblingIndex() - 1).Find("Selectable").GetComponent<Selectable>();
+                Navigation navigation = selectable.navigation;
+                navigation.mode = Navigation.Mode.Explicit;
+                navigation.selectOnLeft = left;
+                selectable.navigation = navigation;
+                navigation = left.navigation;
+                navigation.mode = Navigation.Mode.Explicit;
+                navigation.selectOnRight = selectable;
+                left.navigation = navigation;
+            }
             TooltipHelper tooltip = Child<TooltipHelper>(slot.transform, "Tooltip");
             if (index == 0)
             {

@@ -56,6 +56,15 @@ namespace LorroRa.Host
                 case "button":
                     Input.PressButton(arg);
                     break;
+                case "hold":
+                    Input.Hold(arg);
+                    break;
+                case "release":
+                    Input.Release(arg);
+                    break;
+                case "pad":
+                    Input.SetJoystickNames(arg == "off" ? new string[0] : new[] { "Xbox Controller" });
+                    break;
                 case "axis":
                     string[] axis = arg.Split(' ');
                     Input.SetAxis(axis[0], float.Parse(axis[axis.Length - 1], System.Globalization.CultureInfo.InvariantCulture));
@@ -127,7 +136,7 @@ namespace LorroRa.Host
                     Application.Quit();
                     return "";
                 default:
-                    return "commands: key K, button B, axis NAME VALUE, click NAME, rclick NAME, type FIELD TEXT, hex X Y, hover X Y, wait [S], screen, quit\n";
+                    return "commands: key K, button B, hold K|B, release K|B, pad on|off, axis NAME VALUE, click NAME, rclick NAME, type FIELD TEXT, hex X Y, hover X Y, wait [S], screen, quit\n";
             }
             Run(0.5f);
             return Screen();
@@ -167,8 +176,11 @@ namespace LorroRa.Host
         public static string Screen()
         {
             StringBuilder screen = new StringBuilder();
+            GameObject selected = EventSystem.current != null ? EventSystem.current.currentSelectedGameObject : null;
+            int mark = -1;
             foreach (GameObject go in Drawn())
             {
+                int start = screen.Length;
                 Text text = go.GetComponent<Text>();
                 if (go.GetComponent<Toggle>() is Toggle toggle)
                 {
@@ -201,6 +213,15 @@ namespace LorroRa.Host
                 {
                     screen.AppendLine(System.Text.RegularExpressions.Regex.Replace(text.text, "</?(color|b|i|size)[^>]*>", "").Trim());
                 }
+                // the selected control, or for a slot's bare selectable part the first line of its slot
+                if (screen.Length > start && selected != null && (go == selected || mark < 0 && selected.GetComponent<Selectable>()?.GetType() == typeof(Selectable) && go.transform.IsChildOf(selected.transform.parent)))
+                {
+                    mark = start;
+                }
+            }
+            if (mark >= 0)
+            {
+                screen.Insert(mark, "> ");
             }
             screen.Append(CombatScene.Board());
             return screen.ToString();

@@ -43,6 +43,7 @@ namespace LorroRa.Host
             {
                 c.gameObject.AddComponent<Animator>();
             };
+            Wiring.Compose[typeof(ModalView)] = c => c.gameObject.AddComponent<ModalWindowAnimation>();
             Wiring.Compose[typeof(CursorManager)] = c => Set(c, "cursors", new Texture2D[System.Enum.GetValues(typeof(CursorType)).Length]);
             Wiring.Compose[typeof(SkillView)] = c =>
             {
@@ -64,6 +65,13 @@ namespace LorroRa.Host
                 {
                     Wiring.Wire(Wiring.Add(Get<UnityEngine.UI.Button>(c, button).gameObject, typeof(RadialButtonView)));
                 }
+                // the buttons in the order of the controllers' radialDialogues (story, sheet, quests, spells, ships, bestiary)
+                foreach (UnityEngine.UI.Button blank in Get<UnityEngine.UI.Button[]>(c, "radialButtons"))
+                {
+                    Object.DestroyImmediate(blank.gameObject);
+                }
+                Set(c, "radialButtons", new[] { "showStory", "showInventory", "showQuests", "showSkills", "showShipManifest", "showHelp" }
+                    .Select(button => Get<UnityEngine.UI.Button>(c, button)).ToArray());
             };
             Wiring.After[typeof(ExtrasView)] = c =>
             {
@@ -147,6 +155,16 @@ namespace LorroRa.Host
                 foreach (MainMenuButtonIDs id in System.Enum.GetValues(typeof(MainMenuButtonIDs)))
                 {
                     menu.menuButtons.Add(c.transform.Find(id.ToString()).GetComponent<UnityEngine.UI.Button>());
+                    menu.menuButtons[menu.menuButtons.Count - 1].transform.SetAsLastSibling();
+                }
+                // the column's explicit up and down links, in the menu's order
+                for (int i = 0; i < menu.menuButtons.Count; i++)
+                {
+                    UnityEngine.UI.Navigation navigation = menu.menuButtons[i].navigation;
+                    navigation.mode = UnityEngine.UI.Navigation.Mode.Explicit;
+                    navigation.selectOnUp = i > 0 ? menu.menuButtons[i - 1] : null;
+                    navigation.selectOnDown = i + 1 < menu.menuButtons.Count ? menu.menuButtons[i + 1] : null;
+                    menu.menuButtons[i].navigation = navigation;
                 }
             };
 
@@ -303,6 +321,25 @@ namespace LorroRa.Host
             {
                 animator.Play("CharCreateIdleShown");
             }
+        }
+    }
+
+    /// <summary>Stands in for the modal prefab's animator controller: the window shown plays UIWindowShow (after the frame's
+    /// updates, so the press that opened it isn't read again), and the animator starts over when the window is switched
+    /// off, as Unity's does.</summary>
+    public class ModalWindowAnimation : MonoBehaviour
+    {
+        private void LateUpdate()
+        {
+            if (GetComponent<ModalView>().isVisible && GetComponent<ModalView>().GetCurrentAnimationState() != "UIWindowShow")
+            {
+                GetComponent<Animator>().Play("UIWindowShow");
+            }
+        }
+
+        private void OnDisable()
+        {
+            GetComponent<Animator>().Play("");
         }
     }
 

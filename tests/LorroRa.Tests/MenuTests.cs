@@ -22,6 +22,7 @@ namespace LorroRa.Tests
 
         public void Dispose()
         {
+            Input.SetJoystickNames();
             Engine.Reset();
         }
 
@@ -141,6 +142,19 @@ namespace LorroRa.Tests
             Game.Command("click AkatsuraiStore");
             System.Console.SetOut(previous);
             Assert.Contains("[open https://www.gog.com/", console.ToString());
+        }
+
+        [Fact]
+        public void APadPluggedInMovesAlongTheMenuAndSubmitsTheSelectedButton()
+        {
+            Game.Command("pad on");
+            Game.Command("button JoystickA");
+            Game.Run(3f);
+            Assert.Contains("> [NewGame]", Game.Screen());
+
+            Assert.Contains("> [LoadGame]", Game.Command("key DownArrow"));
+            Game.Command("button Submit");
+            Assert.True(Object.FindObjectOfType<LoadGameView>().isVisible);
         }
 
         [Fact]
