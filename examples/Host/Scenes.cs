@@ -73,6 +73,23 @@ namespace LorroRa.Host
                 }
                 Child<UnityEngine.UI.Text>(Get<GameObject>(c, "achCategoryLabel").transform, "progress");
             };
+            Wiring.After[typeof(OptionsView)] = c =>
+            {
+                OptionsView options = (OptionsView)c;
+                options.fontSize.selectorOptions = System.Enum.GetNames(typeof(FontSize));
+                options.lineHeight.selectorOptions = System.Enum.GetNames(typeof(LineHeight));
+                options.fontSizeUI.selectorOptions = System.Enum.GetNames(typeof(FontSizeUI));
+                options.displayMode.selectorOptions = new[] { FullScreenMode.FullScreenWindow, FullScreenMode.MaximizedWindow, FullScreenMode.ExclusiveFullScreen }
+                    .Select(mode => mode.ToString()).ToArray();
+                foreach (string selector in new[] { "fontSize", "lineHeight", "fontSizeUI", "resolution", "displayMode" })
+                {
+                    Transform arrows = Get<SelectorLoopView>(c, selector).transform;
+                    arrows.Find("RightArrow").name = selector + "Right";
+                    arrows.Find("LeftArrow").name = selector + "Left";
+                }
+                options.targetFrameRate.wholeNumbers = true;
+                options.targetFrameRate.maxValue = 3f;
+            };
             Wiring.Compose[typeof(CharacterCreationScreenView)] = c =>
             {
                 CharacterCreationScreenView view = (CharacterCreationScreenView)c;

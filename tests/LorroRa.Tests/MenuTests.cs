@@ -85,10 +85,15 @@ namespace LorroRa.Tests
         {
             Game.Command("click Options");
             Game.Command("type musicVolume 0.8");
+            Game.Command("click fontSizeRight");
+            Game.Command("click resolutionLeft");
             Game.Command("click Apply");
+            Game.Command("click OUI");
             Game.Start();
 
             Assert.Equal(0.8f, SettingsManager.Instance.Settings.musicVolume, 3);
+            Assert.Equal((int)FontSize.Large, SettingsManager.Instance.Settings.fontSizeValue);
+            Assert.Contains("1280 x 720", Game.Command("click Options"));
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 // Stand-in for Unity's static services: Time (advanced by the player loop), Debug (to the console), Application,
-// Screen, QualitySettings and Cursor as plain values, Input (fed by the host's typed commands), PlayerPrefs (kept in one
-// file under Application.persistentDataPath) and Resources.Load (from the repo's Resources/ folder).
+// Screen (its resolution and mode kept in PlayerPrefs, as Unity's player keeps them), QualitySettings and Cursor as
+// plain values, Input (fed by the host's typed commands), PlayerPrefs (kept in one file under
+// Application.persistentDataPath) and Resources.Load (from the repo's Resources/ folder).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -131,9 +132,24 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get; private set; } = 1920;
-        public static int height { get; private set; } = 1080;
-        public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
+        // kept in the player's preferences, under the keys Unity's player uses, so they last across launches as in Unity
+        public static int width
+        {
+            get { return PlayerPrefs.GetInt("Screenmanager Resolution Width", 1920); }
+            private set { PlayerPrefs.SetInt("Screenmanager Resolution Width", value); }
+        }
+
+        public static int height
+        {
+            get { return PlayerPrefs.GetInt("Screenmanager Resolution Height", 1080); }
+            private set { PlayerPrefs.SetInt("Screenmanager Resolution Height", value); }
+        }
+
+        public static FullScreenMode fullScreenMode
+        {
+            get { return (FullScreenMode)PlayerPrefs.GetInt("Screenmanager Fullscreen mode", (int)FullScreenMode.FullScreenWindow); }
+            set { PlayerPrefs.SetInt("Screenmanager Fullscreen mode", (int)value); }
+        }
 
         public static Resolution[] resolutions
         {
