@@ -72,6 +72,10 @@ namespace LorroRa.Host
                     Get<GameObject>(c, prefab).AddComponent<UnityEngine.UI.Text>();
                 }
                 Child<UnityEngine.UI.Text>(Get<GameObject>(c, "achCategoryLabel").transform, "progress");
+                ExtrasView extras = (ExtrasView)c;
+                extras.achievementsContent.SetParent(extras.tabContainers[0].transform, false);
+                extras.progressionValue.transform.SetParent(extras.tabContainers[0].transform, false);
+                extras.tutorialContent.SetParent(extras.tabContainers[1].transform, false);
             };
             Wiring.After[typeof(OptionsView)] = c =>
             {

@@ -121,10 +121,12 @@ namespace LorroRa.Tests
         {
             LocalStorage.SetTip("hint_welcome");
             string screen = Game.Command("click Extras");
-            Assert.Contains("Création du personnage", screen);
+            Assert.DoesNotContain("Création du personnage", screen);
             Assert.Matches(@"0/\d+ \(0%\)", screen);
 
-            Game.Command("click tabs1");
+            screen = Game.Command("click tabs1");
+            Assert.Contains("Création du personnage", screen);
+            Assert.DoesNotMatch(@"0/\d+ \(0%\)", screen);
             Game.Command("click resetTipsBtn");
             Game.Command("click OUI");
             Game.Run(1f);
