@@ -76,6 +76,15 @@ namespace LorroRa.Host
                     {
                         button = words[0].ToLowerInvariant() == "rclick" ? PointerEventData.InputButton.Right : PointerEventData.InputButton.Left
                     };
+                    // a press and a release over the object come before its click
+                    foreach (IPointerDownHandler handler in target.GetComponents<IPointerDownHandler>())
+                    {
+                        Logged(() => handler.OnPointerDown(click));
+                    }
+                    foreach (IPointerUpHandler handler in target.GetComponents<IPointerUpHandler>())
+                    {
+                        Logged(() => handler.OnPointerUp(click));
+                    }
                     foreach (IPointerClickHandler handler in target.GetComponents<IPointerClickHandler>())
                     {
                         Logged(() => handler.OnPointerClick(click));

@@ -126,6 +126,10 @@ namespace LorroRa.Host
                     view.difficultyToggles[i].toggle.name = difficulties[i];
                 }
                 view.legacyToggle.toggle.name = "legacy";
+                for (int i = 0; i < view.difficultyToggles.Length; i++)
+                {
+                    view.difficultyToggles[i].toggle.gameObject.AddComponent<DifficultyPointerDown>().index = i;
+                }
                 foreach (string selector in new[] { "profession", "prop1", "prop2", "prop3", "prop4" })
                 {
                     Transform arrows = Get<SelectorLoopView>(c, selector).transform;
@@ -324,6 +328,18 @@ namespace LorroRa.Host
             {
                 animator.Play("CharCreateIdleShown");
             }
+        }
+    }
+
+    /// <summary>Stands in for the event trigger on a difficulty toggle of the character creation screen: a pointer down
+    /// on it calls OnDifficultyPointerDown with the toggle's index, as the prefab's trigger does.</summary>
+    public class DifficultyPointerDown : MonoBehaviour, IPointerDownHandler
+    {
+        public int index;
+
+        public void OnPointerDown(PointerEventData eventData)
+        {
+            GetComponentInParent<CharacterCreationScreenView>().OnDifficultyPointerDown(index);
         }
     }
 

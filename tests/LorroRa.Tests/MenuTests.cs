@@ -68,6 +68,17 @@ namespace LorroRa.Tests
         }
 
         [Fact]
+        public void OnlyOneDifficultyIsOnAtATime()
+        {
+            Game.Command("click NewGame");
+            Game.Command("click explorer");
+            string screen = Game.Command("click classic");
+
+            Assert.Contains("( ) explorer", screen);
+            Assert.Contains("(x) classic", screen);
+        }
+
+        [Fact]
         public void ResumeLoadsTheLastGameAfterARestart()
         {
             NewGame("Aldric");
