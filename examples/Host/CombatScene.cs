@@ -234,6 +234,7 @@ namespace LorroRa.Host
             positions.UICanvas = canvas.GetComponent<Canvas>();
             CharacterController character = Root<CharacterController>("CharacterController");
             SoundTrackController soundTrack = Root<SoundTrackController>("SoundTrackController");
+            soundTrack.soundTrack = Scenes.Tracks("Battle", "Spirit");
 
             // The object tagged UIControllers: the combat's UIController and the controllers that share its object
             GameObject controllers = new GameObject("UIControllers");

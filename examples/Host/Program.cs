@@ -16,11 +16,22 @@ namespace LorroRa.Host
     {
         public const float FrameTime = 0.05f;
 
+        /// <summary>The sound effects played since the last command.</summary>
+        private static readonly List<string> sounds = new List<string>();
+
         /// <summary>Registers the scenes and loads scene 0, as Unity does at launch.</summary>
         public static void Start()
         {
             Engine.Reset();
             Wiring.Reset();
+            sounds.Clear();
+            AudioSource.Started = source =>
+            {
+                if (!source.mute && (SoundManager.Instance == null || source != SoundManager.Instance.musicSource))
+                {
+                    sounds.Add(source.clip.name);
+                }
+            };
             Scenes.Register();
             UnityEngine.SceneManagement.SceneManager.LoadScene(0);
             Run(0.5f);
@@ -44,6 +55,7 @@ namespace LorroRa.Host
                 return "";
             }
             string arg = words.Length > 1 ? words[1].Trim() : "";
+            sounds.Clear();
             switch (words[0].ToLowerInvariant())
             {
                 case "key":
@@ -211,6 +223,12 @@ namespace LorroRa.Host
                     screen.AppendLine(System.Text.RegularExpressions.Regex.Replace(text.text, "</?(color|b|i|size)[^>]*>", "").Trim());
                 }
             }
+            AudioSource music = SoundManager.Instance != null ? SoundManager.Instance.musicSource : null;
+            if (music != null && music.isPlaying && !music.mute)
+            {
+                screen.AppendLine("(music) " + music.clip.name);
+            }
+            sounds.ForEach(sound => screen.AppendLine("(sound) " + sound));
             screen.Append(CombatScene.Board());
             return screen.ToString();
         }

@@ -38,6 +38,9 @@ namespace LorroRa.Host
                 SoundManager sound = (SoundManager)c;
                 sound.efxSource = new List<AudioSource> { Child<AudioSource>(c, "efx0"), Child<AudioSource>(c, "efx1") };
                 sound.musicSource = Child<AudioSource>(c, "music");
+                sound.btnclick = Resources.Load<AudioClip>("Audio/Click");
+                sound.SFXLibrary = System.IO.Directory.GetFiles(System.IO.Path.Combine(Resources.Root, "Audio", "SFX"))
+                    .Select(file => Resources.Load<AudioClip>("Audio/SFX/" + System.IO.Path.GetFileNameWithoutExtension(file))).ToArray();
             };
             Wiring.Compose[typeof(DialogueView)] = c =>
             {
@@ -234,7 +237,14 @@ namespace LorroRa.Host
             {
                 new GameObject("left").transform, new GameObject("centre").transform, new GameObject("right").transform
             };
+            new GameObject("SoundTrackController").AddComponent<SoundTrackController>().soundTrack = Tracks("Main Theme");
             UIControllers<MenuController>();
+        }
+
+        /// <summary>The music tracks' data (AudioTrack assets) a scene's SoundTrackController lists.</summary>
+        public static List<AudioTrack> Tracks(params string[] names)
+        {
+            return names.Select(name => Resources.Load<AudioTrack>("Data/Music/" + name)).ToList();
         }
 
         /// <summary>The UI canvas and the object tagged UIControllers that holds the scene's UIController.</summary>

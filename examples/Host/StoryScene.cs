@@ -325,6 +325,7 @@ namespace LorroRa.Host
             CanvasPositionHelper positions = new GameObject("CanvasPositionHelper").AddComponent<CanvasPositionHelper>();
             positions.UICanvas = canvas.GetComponent<Canvas>();
             CharacterController character = new GameObject("CharacterController").AddComponent<CharacterController>();
+            new GameObject("SoundTrackController").AddComponent<SoundTrackController>().soundTrack = Scenes.Tracks("Sokara", "Underworld");
 
             // The object tagged UIControllers: the scene's UIController and the controllers that share its object
             GameObject controllers = new GameObject("UIControllers");

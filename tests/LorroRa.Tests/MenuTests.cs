@@ -44,6 +44,13 @@ namespace LorroRa.Tests
         }
 
         [Fact]
+        public void TheMenuPlaysItsMusicAndAButtonItsClick()
+        {
+            Assert.Contains("(music) Main Theme", Game.Screen());
+            Assert.Contains("(sound) Click", Game.Command("click Options"));
+        }
+
+        [Fact]
         public void NewGameSendsTheCharacterToInkStoresAResumeSaveAndOpensTheStory()
         {
             NewGame("Aldric");

@@ -124,6 +124,7 @@ namespace LorroRa.Tests
             bool success = total > 8;
             Assert.Equal(success ? 1 : 0, (int)Gm.GetValue("check"));
             Assert.Contains(success ? "pâlit et détale" : "Le gourdin s'abat", screen);
+            Assert.Contains("(sound) Dice", screen);
         }
 
         [Fact]

@@ -1,5 +1,5 @@
 // Stand-in for Unity's AudioSource: clip, volume, pitch and mute are kept; Play marks it playing until Stop (there is
-// no audio output, so a clip never ends by itself).
+// no audio output, so a clip never ends by itself; the host is told of each clip that starts, to print it).
 namespace UnityEngine
 {
     public sealed class AudioSource : Behaviour
@@ -9,6 +9,9 @@ namespace UnityEngine
         [SerializeField] private float m_Pitch = 1f;
         [SerializeField] private bool m_Mute;
         [System.NonSerialized] private bool playing;
+
+        /// <summary>Called as a source starts playing its clip, in place of the audio output.</summary>
+        public static System.Action<AudioSource> Started;
 
         public AudioClip clip
         {
@@ -44,6 +47,7 @@ namespace UnityEngine
             if (isActiveAndEnabled && m_Clip != null)
             {
                 playing = true;
+                Started?.Invoke(this);
             }
         }
 

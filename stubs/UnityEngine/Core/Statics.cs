@@ -484,6 +484,10 @@ namespace UnityEngine
             {
                 asset = new Sprite();
             }
+            else if (typeof(AudioClip).IsAssignableFrom(systemTypeInstance))
+            {
+                asset = new AudioClip();
+            }
             else if (typeof(TextAsset).IsAssignableFrom(systemTypeInstance))
             {
                 asset = new TextAsset(File.ReadAllText(file));
