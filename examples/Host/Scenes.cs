@@ -38,6 +38,9 @@ namespace LorroRa.Host
                 SoundManager sound = (SoundManager)c;
                 sound.efxSource = new List<AudioSource> { Child<AudioSource>(c, "efx0"), Child<AudioSource>(c, "efx1") };
                 sound.musicSource = Child<AudioSource>(c, "music");
+                sound.btnclick = Resources.Load<AudioClip>("Audio/Click");
+                sound.SFXLibrary = System.IO.Directory.GetFiles(System.IO.Path.Combine(Resources.Root, "Audio", "SFX"))
+                    .Select(file => Resources.Load<AudioClip>("Audio/SFX/" + System.IO.Path.GetFileNameWithoutExtension(file))).ToArray();
             };
             Wiring.Compose[typeof(DialogueView)] = c =>
             {
@@ -80,6 +83,27 @@ namespace LorroRa.Host
                     Get<GameObject>(c, prefab).AddComponent<UnityEngine.UI.Text>();
                 }
                 Child<UnityEngine.UI.Text>(Get<GameObject>(c, "achCategoryLabel").transform, "progress");
+                ExtrasView extras = (ExtrasView)c;
+                extras.achievementsContent.SetParent(extras.tabContainers[0].transform, false);
+                extras.progressionValue.transform.SetParent(extras.tabContainers[0].transform, false);
+                extras.tutorialContent.SetParent(extras.tabContainers[1].transform, false);
+            };
+            Wiring.After[typeof(OptionsView)] = c =>
+            {
+                OptionsView options = (OptionsView)c;
+                options.fontSize.selectorOptions = System.Enum.GetNames(typeof(FontSize));
+                options.lineHeight.selectorOptions = System.Enum.GetNames(typeof(LineHeight));
+                options.fontSizeUI.selectorOptions = System.Enum.GetNames(typeof(FontSizeUI));
+                options.displayMode.selectorOptions = new[] { FullScreenMode.FullScreenWindow, FullScreenMode.MaximizedWindow, FullScreenMode.ExclusiveFullScreen }
+                    .Select(mode => mode.ToString()).ToArray();
+                foreach (string selector in new[] { "fontSize", "lineHeight", "fontSizeUI", "resolution", "displayMode" })
+                {
+                    Transform arrows = Get<SelectorLoopView>(c, selector).transform;
+                    arrows.Find("RightArrow").name = selector + "Right";
+                    arrows.Find("LeftArrow").name = selector + "Left";
+                }
+                options.targetFrameRate.wholeNumbers = true;
+                options.targetFrameRate.maxValue = 3f;
             };
             Wiring.Compose[typeof(CharacterCreationScreenView)] = c =>
             {
@@ -113,6 +137,10 @@ namespace LorroRa.Host
                     view.difficultyToggles[i].toggle.name = difficulties[i];
                 }
                 view.legacyToggle.toggle.name = "legacy";
+                for (int i = 0; i < view.difficultyToggles.Length; i++)
+                {
+                    view.difficultyToggles[i].toggle.gameObject.AddComponent<DifficultyPointerDown>().index = i;
+                }
                 foreach (string selector in new[] { "profession", "prop1", "prop2", "prop3", "prop4" })
                 {
                     Transform arrows = Get<SelectorLoopView>(c, selector).transform;
@@ -227,7 +255,14 @@ namespace LorroRa.Host
             {
                 new GameObject("left").transform, new GameObject("centre").transform, new GameObject("right").transform
             };
+            new GameObject("SoundTrackController").AddComponent<SoundTrackController>().soundTrack = Tracks("Main Theme");
             UIControllers<MenuController>();
+        }
+
+        /// <summary>The music tracks' data (AudioTrack assets) a scene's SoundTrackController lists.</summary>
+        public static List<AudioTrack> Tracks(params string[] names)
+        {
+            return names.Select(name => Resources.Load<AudioTrack>("Data/Music/" + name)).ToList();
         }
 
         /// <summary>The UI canvas and the object tagged UIControllers that holds the scene's UIController.</summary>
@@ -340,6 +375,18 @@ namespace LorroRa.Host
         private void OnDisable()
         {
             GetComponent<Animator>().Play("");
+        }
+    }
+
+    /// <summary>Stands in for the event trigger on a difficulty toggle of the character creation screen: a pointer down
+    /// on it calls OnDifficultyPointerDown with the toggle's index, as the prefab's trigger does.</summary>
+    public class DifficultyPointerDown : MonoBehaviour, IPointerDownHandler
+    {
+        public int index;
+
+        public void OnPointerDown(PointerEventData eventData)
+        {
+            GetComponentInParent<CharacterCreationScreenView>().OnDifficultyPointerDown(index);
         }
     }
 

@@ -45,6 +45,13 @@ namespace LorroRa.Tests
         }
 
         [Fact]
+        public void TheMenuPlaysItsMusicAndAButtonItsClick()
+        {
+            Assert.Contains("(music) Main Theme", Game.Screen());
+            Assert.Contains("(sound) Click", Game.Command("click Options"));
+        }
+
+        [Fact]
         public void NewGameSendsTheCharacterToInkStoresAResumeSaveAndOpensTheStory()
         {
             NewGame("Aldric");
@@ -69,6 +76,17 @@ namespace LorroRa.Tests
         }
 
         [Fact]
+        public void OnlyOneDifficultyIsOnAtATime()
+        {
+            Game.Command("click NewGame");
+            Game.Command("click explorer");
+            string screen = Game.Command("click classic");
+
+            Assert.Contains("( ) explorer", screen);
+            Assert.Contains("(x) classic", screen);
+        }
+
+        [Fact]
         public void ResumeLoadsTheLastGameAfterARestart()
         {
             NewGame("Aldric");
@@ -86,10 +104,15 @@ namespace LorroRa.Tests
         {
             Game.Command("click Options");
             Game.Command("type musicVolume 0.8");
+            Game.Command("click fontSizeRight");
+            Game.Command("click resolutionLeft");
             Game.Command("click Apply");
+            Game.Command("click OUI");
             Game.Start();
 
             Assert.Equal(0.8f, SettingsManager.Instance.Settings.musicVolume, 3);
+            Assert.Equal((int)FontSize.Large, SettingsManager.Instance.Settings.fontSizeValue);
+            Assert.Contains("1280 x 720", Game.Command("click Options"));
         }
 
         [Fact]
@@ -117,10 +140,12 @@ namespace LorroRa.Tests
         {
             LocalStorage.SetTip("hint_welcome");
             string screen = Game.Command("click Extras");
-            Assert.Contains("Création du personnage", screen);
+            Assert.DoesNotContain("Création du personnage", screen);
             Assert.Matches(@"0/\d+ \(0%\)", screen);
 
-            Game.Command("click tabs1");
+            screen = Game.Command("click tabs1");
+            Assert.Contains("Création du personnage", screen);
+            Assert.DoesNotMatch(@"0/\d+ \(0%\)", screen);
             Game.Command("click resetTipsBtn");
             Game.Command("click OUI");
             Game.Run(1f);
