@@ -40,6 +40,8 @@ namespace LorroRa.Host
                 Companion<BackpackView>(sheet);
                 Companion<InventoryView>(sheet);
             });
+            // its button to renounce the god (shown for a follower only) is the prefab's own
+            After<CharacterSheetView>(sheet => Rewire(sheet, sheet.removeGodBtn, "OnRemoveButtonClick"));
             // The dialogues that mirror the backpack beside an inventory of their own, each on one object
             Compose<StashView>(c => Companion<StashBackpackView>(c));
             After<StashView>(stash =>
@@ -66,12 +68,19 @@ namespace LorroRa.Host
             // A slot's parts sit on the slot's own object
             Compose<ItemSlotView>(slot =>
             {
+                // what the pad selects (hidden on an empty loot slot), the slot's own
+                UISelectable select = Add<UISelectable>(Child<Selectable>(slot, "select"));
                 foreach (Type part in new[] { typeof(ItemSlotIcon), typeof(ItemSlotItemBorder), typeof(ItemSlotOverlay), typeof(ItemSlotStacks),
                     typeof(ItemSlotHighlight), typeof(ItemSlotSelect), typeof(ItemSlotDisabled), typeof(LorroRa.Story.UI.TooltipHelper) })
                 {
                     if (slot.GetComponent(part) == null)
                     {
-                        Wiring.Wire(Wiring.Add(slot.gameObject, part));
+                        Component made = Wiring.Add(slot.gameObject, part);
+                        if (made is ItemSlotSelect)
+                        {
+                            Scenes.Set(made, "uiSelectable", select);
+                        }
+                        Wiring.Wire(made);
                     }
                 }
                 foreach (string part in new[] { "itemIcon", "borderType", "itemSlotOverlay", "amountText", "itemSlotHighlight", "itemSlotSelect", "itemSlotDisabled" })
@@ -79,8 +88,6 @@ namespace LorroRa.Host
                     Scenes.Set(slot, part, slot.GetComponent(typeof(ItemSlotView).GetField(part, System.Reflection.BindingFlags.Instance
                         | System.Reflection.BindingFlags.NonPublic).FieldType));
                 }
-                // what the pad selects (hidden on an empty loot slot)
-                Add<UISelectable>(Child<Selectable>(slot, "select"));
                 if (!(slot is ConsumableItemSlotView))
                 {
                     Child<ItemIconLabel>(slot, "item");
