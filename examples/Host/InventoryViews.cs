@@ -161,6 +161,17 @@ namespace LorroRa.Host
                 Add<SpellEntryButtonNames>(entry);
             });
 
+            // The spells window: a tab for each school, whose toggle shows the hero's skills of that school
+            Compose<SpellsView>(spells => spells.tabs = new[] { "Warrior", "Mage", "Priest", "Rogue", "Wayfarer", "Troubadour" }.Select(school =>
+            {
+                Toggle toggle = Child<Toggle>(spells, school);
+                Child<Text>(toggle, "Text").text = school;
+                SpellTabView tab = Add<SpellTabView>(toggle);
+                tab.id = school;
+                toggle.onValueChanged.AddPersistentListener(Add<SpellTabClick>(toggle), "OnClick");
+                return tab;
+            }).ToArray());
+
             // The bestiary: a tab for each area of the world, and an entry for each enemy (its button shows its details)
             Compose<BestiaryView>(bestiary =>
             {
@@ -307,6 +318,15 @@ namespace LorroRa.Host
             StashView stash = GetComponentInParent<StashView>();
             stash.OnTabButtonClick(index);
             stash.OnTabButtonClickSetActive(gameObject);
+        }
+    }
+
+    /// <summary>Stands in for the string argument (the school) that a spells window's tab passes in its inspector-set onValueChanged.</summary>
+    public class SpellTabClick : MonoBehaviour
+    {
+        public void OnClick()
+        {
+            GetComponentInParent<SpellsView>().OnSkillTabButtonClick(GetComponent<SpellTabView>().id);
         }
     }
 
