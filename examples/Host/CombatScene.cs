@@ -128,6 +128,7 @@ namespace LorroRa.Host
                 Ensure<CanvasGroup>(c);
                 Ensure<LayoutElement>(c);
             });
+            Chain(Wiring.Compose, typeof(TooltipSmall), c => Ensure<LayoutElement>(c));
             Chain(Wiring.Compose, typeof(CombatAnnouncementView), c =>
             {
                 Ensure<Animator>(c);
