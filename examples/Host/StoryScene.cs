@@ -327,7 +327,7 @@ namespace LorroRa.Host
             AchievementsController achievements = new GameObject("AchievementsController").AddComponent<AchievementsController>();
             ShipsController ships = new GameObject("ShipsController").AddComponent<ShipsController>();
             BestiaryController bestiary = new GameObject("BestiaryController").AddComponent<BestiaryController>();
-            VFXManager vfx = new GameObject("VFXManager").AddComponent<VFXManager>();
+            VFXManager vfx = (VFXManager)Wiring.Add(new GameObject("VFXManager"), typeof(VFXManager));
             FrameHelper frames = new GameObject("FrameHelper").AddComponent<FrameHelper>();
             CanvasPositionHelper positions = new GameObject("CanvasPositionHelper").AddComponent<CanvasPositionHelper>();
             positions.UICanvas = canvas.GetComponent<Canvas>();
