@@ -130,10 +130,12 @@ namespace LorroRa.Host
                 }).ToArray();
             });
 
-            // The story view stays active while hidden (the story is read into it at a load), as the tutorial hints do
+            // The story view stays active while hidden (the story is read into it at a load), as the tutorial hints do; it is at
+            // the bottom of StoryController's stack, shown again when the dialogue opened over it closes
             Compose<StoryView>(c =>
             {
                 c.CanTurnOff = false;
+                c.IsStackable = true;
                 c.cityListDB = Towns();
             });
             After<StoryLootChestView>(c =>

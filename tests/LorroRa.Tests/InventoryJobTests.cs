@@ -322,6 +322,18 @@ namespace LorroRa.Tests
         }
 
         [Fact]
+        public void ClosingTheMarketShowsTheTownAgain()
+        {
+            GoTo("yellowport");
+            Game.Command("click Market");
+
+            string screen = Game.Command("click Close");
+
+            Assert.DoesNotContain("Yellowport Market", screen);
+            Assert.Contains("[Market] Marché", screen);
+        }
+
+        [Fact]
         public void AStackIsBoughtInTheQuantityTypedUpToWhatTheMoneyPays()
         {
             GoTo("yellowport");
@@ -424,7 +436,6 @@ namespace LorroRa.Tests
             Game.Command("click Close");
             Assert.False(Backpack.HasItem("sword"));
 
-            Game.Command("click showText");
             Assert.Contains("Slot3: Épée", Game.Command("click Ouvrir votre coffre"));
             Game.Command("click Slot0");
             Game.Command("click Backpack6");
@@ -651,7 +662,6 @@ namespace LorroRa.Tests
             Assert.Contains("At Sea", Game.Command("key P"));
             Game.Command("key P");
 
-            Game.Command("click showText");
             Game.Command("click Faire le tour de la baie et rentrer au port");
             Game.Command("wait 1");
 

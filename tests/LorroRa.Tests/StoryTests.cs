@@ -144,7 +144,6 @@ namespace LorroRa.Tests
             Game.Command("click Ouvrir le coffre");
             Game.Command("click Loot3");
             Save("Devant le coffre");
-            Game.Command("click showText");
             Game.Command("click Loot4");
             Assert.Equal(28, Money);
 
@@ -162,7 +161,6 @@ namespace LorroRa.Tests
             Save("Ma partie");
             GameSave save = GameSaveManager.Instance.Storage.FindAllSavesByDateTime().Single(s => s.label == "Ma partie");
             string before = save.gamebookState.storyStateJSON;
-            Game.Command("click showText");
             Game.Command("click Ouvrir le coffre");
 
             Game.Command("click menu");
