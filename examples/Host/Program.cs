@@ -80,6 +80,16 @@ namespace LorroRa.Host
                     {
                         Logged(() => handler.OnPointerClick(click));
                     }
+                    // a clickable object of the world (the hero's figure on the map) gets OnMouseDown from a left click
+                    foreach (MonoBehaviour behaviour in click.button == PointerEventData.InputButton.Left ? target.GetComponents<MonoBehaviour>() : new MonoBehaviour[0])
+                    {
+                        System.Reflection.MethodInfo down = behaviour.GetType().GetMethod("OnMouseDown", System.Reflection.BindingFlags.Instance
+                            | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+                        if (down != null)
+                        {
+                            Logged(() => down.Invoke(behaviour, null));
+                        }
+                    }
                     break;
                 case "type":
                     string[] parts = arg.Split(new[] { ' ' }, 2);
