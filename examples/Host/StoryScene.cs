@@ -225,6 +225,16 @@ namespace LorroRa.Host
                 }
             });
 
+            // The text fields the Steam Deck's keyboard opens on, with the pad's way out of them: the save's name (down to OK)
+            // and the hero's name on the creation screen (up to the gender, down to the difficulties)
+            After<InputSaveNameView>(c => Scenes.Set(Add<SteamDeckKeyboardHelper>(c.input), "navBot", c.ok));
+            After<CharacterCreationScreenView>(c =>
+            {
+                SteamDeckKeyboardHelper keyboard = Add<SteamDeckKeyboardHelper>(c.nameInput);
+                Scenes.Set(keyboard, "navTop", c.gender.incBtn);
+                Scenes.Set(keyboard, "navBot", c.difficultyToggles[0].toggle);
+            });
+
             // The personal notes: their buttons, and the text area that a click puts into editing
             Compose<PersonalNotesView>(c => c.inputField = Child<PersonalNotesTextArea>(c, "textArea").GetComponent<TMPro.TMP_InputField>());
             After<PersonalNotesView>(c =>
