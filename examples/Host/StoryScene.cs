@@ -40,6 +40,8 @@ namespace LorroRa.Host
                 Companion<BackpackView>(sheet);
                 Companion<InventoryView>(sheet);
             });
+            // its button to renounce the god (shown for a follower only) is the prefab's own
+            After<CharacterSheetView>(sheet => Rewire(sheet, sheet.removeGodBtn, "OnRemoveButtonClick"));
             // The dialogues that mirror the backpack beside an inventory of their own, each on one object
             Compose<StashView>(c => Companion<StashBackpackView>(c));
             After<StashView>(stash =>
@@ -66,12 +68,19 @@ namespace LorroRa.Host
             // A slot's parts sit on the slot's own object
             Compose<ItemSlotView>(slot =>
             {
+                // what the pad selects (hidden on an empty loot slot), the slot's own
+                UISelectable select = Add<UISelectable>(Child<Selectable>(slot, "select"));
                 foreach (Type part in new[] { typeof(ItemSlotIcon), typeof(ItemSlotItemBorder), typeof(ItemSlotOverlay), typeof(ItemSlotStacks),
                     typeof(ItemSlotHighlight), typeof(ItemSlotSelect), typeof(ItemSlotDisabled), typeof(LorroRa.Story.UI.TooltipHelper) })
                 {
                     if (slot.GetComponent(part) == null)
                     {
-                        Wiring.Wire(Wiring.Add(slot.gameObject, part));
+                        Component made = Wiring.Add(slot.gameObject, part);
+                        if (made is ItemSlotSelect)
+                        {
+                            Scenes.Set(made, "uiSelectable", select);
+                        }
+                        Wiring.Wire(made);
                     }
                 }
                 foreach (string part in new[] { "itemIcon", "borderType", "itemSlotOverlay", "amountText", "itemSlotHighlight", "itemSlotSelect", "itemSlotDisabled" })
@@ -79,8 +88,6 @@ namespace LorroRa.Host
                     Scenes.Set(slot, part, slot.GetComponent(typeof(ItemSlotView).GetField(part, System.Reflection.BindingFlags.Instance
                         | System.Reflection.BindingFlags.NonPublic).FieldType));
                 }
-                // what the pad selects (hidden on an empty loot slot)
-                Add<UISelectable>(Child<Selectable>(slot, "select"));
                 if (!(slot is ConsumableItemSlotView))
                 {
                     Child<ItemIconLabel>(slot, "item");
@@ -123,10 +130,12 @@ namespace LorroRa.Host
                 }).ToArray();
             });
 
-            // The story view stays active while hidden (the story is read into it at a load), as the tutorial hints do
+            // The story view stays active while hidden (the story is read into it at a load), as the tutorial hints do; it is at
+            // the bottom of StoryController's stack, shown again when the dialogue opened over it closes
             Compose<StoryView>(c =>
             {
                 c.CanTurnOff = false;
+                c.IsStackable = true;
                 c.cityListDB = Towns();
             });
             After<StoryLootChestView>(c =>
@@ -214,6 +223,16 @@ namespace LorroRa.Host
                     c.saveGameTabPrefab.id = "";
                     c.saveGameTabPrefab.saveTitle.text = "NEW SAVE";
                 }
+            });
+
+            // The text fields the Steam Deck's keyboard opens on, with the pad's way out of them: the save's name (down to OK)
+            // and the hero's name on the creation screen (up to the gender, down to the difficulties)
+            After<InputSaveNameView>(c => Scenes.Set(Add<SteamDeckKeyboardHelper>(c.input), "navBot", c.ok));
+            After<CharacterCreationScreenView>(c =>
+            {
+                SteamDeckKeyboardHelper keyboard = Add<SteamDeckKeyboardHelper>(c.nameInput);
+                Scenes.Set(keyboard, "navTop", c.gender.incBtn);
+                Scenes.Set(keyboard, "navBot", c.difficultyToggles[0].toggle);
             });
 
             // The personal notes: their buttons, and the text area that a click puts into editing
@@ -320,7 +339,7 @@ namespace LorroRa.Host
             AchievementsController achievements = new GameObject("AchievementsController").AddComponent<AchievementsController>();
             ShipsController ships = new GameObject("ShipsController").AddComponent<ShipsController>();
             BestiaryController bestiary = new GameObject("BestiaryController").AddComponent<BestiaryController>();
-            VFXManager vfx = new GameObject("VFXManager").AddComponent<VFXManager>();
+            VFXManager vfx = (VFXManager)Wiring.Add(new GameObject("VFXManager"), typeof(VFXManager));
             FrameHelper frames = new GameObject("FrameHelper").AddComponent<FrameHelper>();
             CanvasPositionHelper positions = new GameObject("CanvasPositionHelper").AddComponent<CanvasPositionHelper>();
             positions.UICanvas = canvas.GetComponent<Canvas>();
