@@ -368,7 +368,7 @@ namespace LorroRa.Tests
             Assert.Contains("Réussite débloquée !", screen);
             Assert.Contains("Appel divin", screen);
             Assert.DoesNotContain("GOG Galaxy", console.ToString());
-            Assert.Contains("1/13", Game.Command("click ViewAll"));
+            Assert.Contains("1/17", Game.Command("click ViewAll"));
             Game.Command("key F5");
             Assert.Contains(GameSaveManager.Instance.Storage.FindQuickSave().achievementsData.achievements,
                 a => a.id == "ACH_HIGHER_CALLING" && a.isUnlocked);
