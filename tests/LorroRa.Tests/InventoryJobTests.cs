@@ -215,9 +215,12 @@ namespace LorroRa.Tests
 
             Game.Command("rclick " + SlotOf(sheet, "Parchemin de retour"));
             Game.Command("click Utiliser");
-            string screen = Game.Command("wait 3");
+            Game.Command("wait 3");
+            Game.Command("click Rouvrir les yeux à Yellowport");
+            string screen = Game.Command("wait 8");
 
             Assert.Contains("Yellowport, la cité marchande", screen);
+            Assert.Equal("yellowport", Gm.GetLastActiveKnotID());
             Assert.False(Backpack.HasItem("scroll_of_return"));
         }
 
