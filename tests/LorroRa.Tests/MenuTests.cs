@@ -92,6 +92,17 @@ namespace LorroRa.Tests
         }
 
         [Fact]
+        public void DefaultGivesTheDefaultValuesAfterAnApply()
+        {
+            Game.Command("click Options");
+            Game.Command("click defaultBtn");
+            Game.Command("type musicVolume 0.9");
+            Game.Command("click Apply");
+
+            Assert.Contains("<musicVolume> 0.35", Game.Command("click defaultBtn"));
+        }
+
+        [Fact]
         public void ASaveIsDeletedOnlyWhenTheConfirmationIsAnsweredYes()
         {
             NewGame("Aldric");

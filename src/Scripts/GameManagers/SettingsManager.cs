@@ -40,7 +40,7 @@ namespace LorroRa
 
         }
 
-        public Settings SettingsDefault { get; private set; }
+        public Settings SettingsDefault { get { return new Settings(); } }
 
         public bool IsFileCorrupted { get; set; }
         public bool IsJoystickPreferredInput { get; set; }
@@ -55,7 +55,6 @@ namespace LorroRa
             base.Awake();
 
             _settings = new Settings();
-            SettingsDefault = new Settings();
 
             try
             {
