@@ -237,6 +237,18 @@ namespace LorroRa.Tests
         }
 
         [Fact]
+        public void QuittingInGameKeepsAResumeSaveOfThePassage()
+        {
+            Game.Command("click Ouvrir le coffre");
+            Game.Command("quit");
+            Engine.Quit(); // as the host does once its loop ends
+            Game.Start();
+
+            Game.Command("click ResumeGame");
+            Assert.Contains("Le couvercle vermoulu cède", Game.Command("wait 8"));
+        }
+
+        [Fact]
         public void TheCodewordsViewListsTheCodewordsTheStoryGave()
         {
             GoTo("yellowport.explore");

@@ -1499,6 +1499,11 @@ namespace LorroRa
     //Called when the application is stopped or closed by the player
     void OnApplicationQuit()
     {
+      if (GamebookManager.Instance.IsIronman())
+      {
+        SaveIronmanGame();
+      }
+      SaveCurrentStateOnSceneUnload();
     }
   }
 }
