@@ -49,7 +49,7 @@ namespace LorroRa
             InitDatabase();
         }
 
-        private void Destroy()
+        private void OnDestroy()
         {
             OnDisable();
             MonoSingleton<GamebookManager>.Instance.OnDocking -= DockShip;
