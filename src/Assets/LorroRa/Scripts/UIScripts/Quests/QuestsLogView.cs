@@ -87,6 +87,7 @@ namespace LorroRa
             if (questUiCount > 0 && activeTabQuestLabel != null)
             {
                 SetQuestTabActive(GetTabByQuestLabel(activeTabQuestLabel));
+                UpdateQuestBody(GetActiveQuestToggle().quest);
             }
 
             StartCoroutine(QuestSubscribeDelayed());
