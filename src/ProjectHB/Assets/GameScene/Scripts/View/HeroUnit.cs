@@ -883,7 +883,7 @@ namespace LorroRa
             int cost = 0;
             string requirements = "No requirements";
 
-            basicAttack.SetSkillData(title, desc, icon, AP, residual, cooldown, range, numberOfTargets, maxCharges, cost);
+            basicAttack.SetSkillData(title, desc, icon, AP, cooldown, maxCharges, range, residual, numberOfTargets, cost);
             basicAttack.requirements = requirements;
 
             return basicAttack;
