@@ -511,23 +511,22 @@ namespace LorroRa.Tests
             Assert.True(Backpack.GetItemQty("fine_sword") + Backpack.GetItemQty("dagger") <= 1);
         }
 
+        // The forge rolls two dice twice: a first roll below 7 breaks the blade; else a second roll above the blade's bonus
+        // makes it one step better (sword +1, fine sword +2), one not above it one step worse.
         [Theory]
-        [InlineData(1)]
-        [InlineData(2)]
-        public void TheForgesRollsBreakTheBladeOrMakeItOneStepBetterOrWorse(int seed)
+        [InlineData(1, "sword", null)]
+        [InlineData(2, "sword", "fine_sword")]
+        [InlineData(11, "fine_sword", "sword")]
+        public void TheForgesRollsBreakTheBladeOrMakeItOneStepBetterOrWorse(int seed, string blade, string made)
         {
             ItemList rewards = Resources.Load<ItemList>("Data/ForgeRewards");
-            ItemEquipable sword = (ItemEquipable)InventoryController.Instance.itemList.FindItemByID("sword");
-            Random.InitState(seed);
-            int threshold = DiceProbabilityHelper.Roll(2);
-            int strength = DiceProbabilityHelper.Roll(2);
+            ItemEquipable item = (ItemEquipable)InventoryController.Instance.itemList.FindItemByID(blade);
 
             Random.InitState(seed);
-            bool enchanted = new ForgeModel(rewards).EnchantItem(sword, out ItemEquipable reward);
+            bool enchanted = new ForgeModel(rewards).EnchantItem(item, out ItemEquipable reward);
 
-            // below 7 the blade breaks; else it becomes the better blade (combat +2) when the strength roll beats its +1
-            Assert.Equal(threshold > 6, enchanted);
-            Assert.Equal(threshold <= 6 ? null : strength > 1 ? "fine_sword" : "dagger", reward?.id);
+            Assert.Equal(made != null, enchanted);
+            Assert.Equal(made, reward?.id);
         }
 
         [Fact]

@@ -38,19 +38,20 @@ namespace LorroRa.Tests
             Engine.Reset();
         }
 
-        // an asset as its JSON file holds it
-        static T Asset<T>(string json) where T : ScriptableObject
+        static BuffEffect Buff(params Attribute[] attributes)
         {
-            T asset = ScriptableObject.CreateInstance<T>();
-            JsonUtility.FromJsonOverwrite(json, asset);
-            return asset;
+            BuffEffect buff = ScriptableObject.CreateInstance<BuffEffect>();
+            buff.attributes = attributes;
+            return buff;
         }
 
         [Fact]
         public void ModifiersOfAnItemAndABuffAddUpAndEachSourceTakesBackOnlyItsOwn()
         {
-            var sword = Asset<ItemEquipable>("{\"id\":\"sword\",\"attributes\":[{\"label\":\"combat\",\"baseValue\":2}]}");
-            var blessing = Asset<BuffEffect>("{\"id\":\"blessing\",\"attributes\":[{\"label\":\"combat\",\"baseValue\":1},{\"label\":\"combat\",\"baseValue\":1}]}");
+            var sword = ScriptableObject.CreateInstance<ItemEquipable>();
+            sword.id = "sword";
+            sword.attributes = new[] { InventoryTests.Attribute("combat", 2) };
+            var blessing = Buff(InventoryTests.Attribute("combat", 1), InventoryTests.Attribute("combat", 1));
 
             sword.Equip(hero);
             blessing.Apply(hero);
@@ -72,7 +73,7 @@ namespace LorroRa.Tests
         [InlineData("max_stamina", -10, 1, 0)]
         public void ABuffRespectsTheBoundsOfTheStat(string label, int modifier, float value, float valueWithNegatives)
         {
-            var curse = Asset<BuffEffect>("{\"id\":\"curse\",\"attributes\":[{\"label\":\"" + label + "\",\"baseValue\":" + modifier + "}]}");
+            var curse = Buff(InventoryTests.Attribute(label, modifier));
 
             curse.Apply(hero);
 

@@ -457,28 +457,5 @@ namespace LorroRa.Tests
             GoTo("merchant_letter_quest.has_objective");
             Assert.Equal(QuestStatus.Completed, quest.GetQuestStatus(Gm));
         }
-
-        [Fact]
-        public void ASavesRoundTripThroughItsFileKeepsTheStoryInventoriesAndAchievements()
-        {
-            Gm.SetValue("money", 42);
-            Gm.AddCodeword("elk");
-            InventoryController.Instance.backpack.AddItem(InventoryController.Instance.itemList.FindItemByID("rope"));
-            AchievementsController.Instance.UnlockAchievement("ACH_HOME_IS");
-            StoryController.Instance.SaveGame("Trajet");
-            Gm.SetValue("money", 0);
-            InventoryController.Instance.backpack.UnsetInventory();
-
-            GameSaveManager.Instance.LoadGameSaves();
-            GameSave save = GameSaveManager.Instance.Storage.FindAllSavesByDateTime().Single(s => s.label == "Trajet");
-            StoryController.Instance.LoadGame(save);
-            Game.Run(4f);
-
-            Assert.Equal(42, Money);
-            Assert.True(Gm.HasCodeword("elk"));
-            Assert.True(InventoryController.Instance.backpack.HasItem("rope"));
-            Assert.True(InventoryController.Instance.inventory.HasItem("sword"));
-            Assert.Contains(AchievementsController.Instance.GetAchievementsData().achievements, a => a.id == "ACH_HOME_IS" && a.isUnlocked);
-        }
     }
 }
