@@ -1,5 +1,5 @@
-// Stand-in for TextMeshPro's TMPro.TMP_InputField (src names only this TMPro type): the text and the focus that
-// ActivateInputField gives. No caret, no rendering.
+// Stand-in for TextMeshPro's TMPro.TMP_InputField (src names only this TMPro type): the text it holds. No caret, no
+// focus, no rendering.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -8,7 +8,6 @@ namespace TMPro
     public class TMP_InputField : Selectable
     {
         [SerializeField] protected string m_Text = "";
-        [System.NonSerialized] private bool m_AllowInput;
 
         public string text
         {
@@ -16,24 +15,8 @@ namespace TMPro
             set { m_Text = value ?? ""; }
         }
 
-        public bool isFocused
-        {
-            get { return m_AllowInput; }
-        }
-
         public void ActivateInputField()
         {
-            if (!isActiveAndEnabled || !IsInteractable())
-            {
-                return;
-            }
-            m_AllowInput = true;
-        }
-
-        public override void OnDeselect(UnityEngine.EventSystems.BaseEventData eventData)
-        {
-            m_AllowInput = false;
-            base.OnDeselect(eventData);
         }
     }
 }

@@ -64,11 +64,6 @@ namespace UnityEngine
             return target;
         }
 
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            JsonConvert.PopulateObject(json, objectToOverwrite, settings);
-        }
-
         private static JsonSerializer Serializer
         {
             get { return JsonSerializer.Create(settings); }

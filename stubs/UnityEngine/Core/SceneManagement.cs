@@ -33,11 +33,6 @@ namespace UnityEngine.SceneManagement
         {
             get { return data != null && data.isLoaded; }
         }
-
-        public bool IsValid()
-        {
-            return data != null;
-        }
     }
 
     public static class SceneManager

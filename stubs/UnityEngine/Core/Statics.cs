@@ -445,23 +445,12 @@ namespace UnityEngine
             return Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
         }
 
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            return Values.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
-        }
-
         public static string GetString(string key, string defaultValue = "")
         {
             return Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
         }
 
         public static void SetInt(string key, int value)
-        {
-            Values[key] = value;
-            Save();
-        }
-
-        public static void SetFloat(string key, float value)
         {
             Values[key] = value;
             Save();

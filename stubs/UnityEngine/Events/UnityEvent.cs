@@ -54,15 +54,6 @@ namespace UnityEngine.Events
             }
         }
 
-        protected void RemoveCall(Delegate call)
-        {
-            int index = Calls.FindIndex(c => c.Equals(call));
-            if (index >= 0)
-            {
-                Calls.RemoveAt(index);
-            }
-        }
-
         protected Delegate[] GetCalls()
         {
             return Calls.ToArray();
@@ -87,11 +78,6 @@ namespace UnityEngine.Events
             AddCall(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            RemoveCall(call);
-        }
-
         public void Invoke()
         {
             InvokePersistentCalls();
@@ -108,11 +94,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call)
         {
             AddCall(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            RemoveCall(call);
         }
 
         public void Invoke(T0 arg0)

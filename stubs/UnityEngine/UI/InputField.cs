@@ -48,11 +48,6 @@ namespace UnityEngine.UI
             set { m_OnEndEdit = value; }
         }
 
-        public bool isFocused
-        {
-            get { return m_AllowInput; }
-        }
-
         public void ActivateInputField()
         {
             if (!isActiveAndEnabled || !IsInteractable())
