@@ -174,17 +174,6 @@ namespace LorroRa
             OnCharacterStatsUpdate?.Invoke();
         }
 
-        // the melee / ranged tabs of the character sheet (blocked in combat, where swapping costs action points)
-        public void OnMeleeTabClick()
-        {
-            if (isRangedActive) SwapWeapons();
-        }
-
-        public void OnRangedTabClick()
-        {
-            if (!isRangedActive) SwapWeapons();
-        }
-
         public void LoseWeapon()
         {
             EquipmentSlotView slot = GetActiveWeaponSlot();
