@@ -33,6 +33,7 @@ namespace LorroRa
             {
                 return;
             }
+            base.OnOKButtonClick();
 
             if (!Validate(input.text))
             {

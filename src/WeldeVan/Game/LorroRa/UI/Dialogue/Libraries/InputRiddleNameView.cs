@@ -1,5 +1,3 @@
-using System.Globalization;
-using System.Text;
 using Ink.Runtime;
 using UnityEngine;
 using LorroRa.Helpers;
@@ -8,7 +6,7 @@ namespace LorroRa
 {
     /// <summary>
     /// Takes the answer to a story riddle (StoryView's ">>>RIDDLE # riddle_var" line). The ink string variable
-    /// riddle_var holds the accepted answers, comma separated; case, accents and surrounding spaces don't matter.
+    /// riddle_var holds the accepted answers, comma separated; surrounding spaces don't matter.
     /// Ink "check" gets whether the answer was right, and the story goes on through the hidden ">>>ROLL" choice.
     /// </summary>
     public class InputRiddleNameView : InputDialogueView
@@ -36,6 +34,7 @@ namespace LorroRa
             {
                 return;
             }
+            base.OnOKButtonClick();
 
             if (!Validate(input.text))
             {
@@ -79,25 +78,12 @@ namespace LorroRa
 
             foreach (string rightAnswer in TextHelper.StringToList(answers))
             {
-                if (Normalize(rightAnswer).Equals(Normalize(answer)))
+                if (rightAnswer.Trim().Equals(answer.Trim()))
                 {
                     return true;
                 }
             }
             return false;
-        }
-
-        private static string Normalize(string text)
-        {
-            StringBuilder sb = new StringBuilder();
-            foreach (char c in text.Trim().ToLowerInvariant().Normalize(NormalizationForm.FormD))
-            {
-                if (CharUnicodeInfo.GetUnicodeCategory(c) != UnicodeCategory.NonSpacingMark)
-                {
-                    sb.Append(c);
-                }
-            }
-            return sb.ToString();
         }
     }
 }

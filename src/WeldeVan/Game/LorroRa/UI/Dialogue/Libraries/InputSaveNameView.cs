@@ -22,6 +22,7 @@ namespace LorroRa
             {
                 return;
             }
+            base.OnOKButtonClick();
 
             string saveName = input.text.Trim();
             if (!Validate(saveName))
