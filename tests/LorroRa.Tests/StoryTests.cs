@@ -127,6 +127,19 @@ namespace LorroRa.Tests
             Assert.Contains("(sound) Dice", screen);
         }
 
+        // A riddle's answer, typed in its box, is right when it is one of the answers ink holds, as written.
+        [Theory]
+        [InlineData("le temps", "approuve le gardien")]
+        [InlineData("Le Temps", "soupire le gardien")]
+        public void TheRiddleTakesATypedAnswerAndTheStoryFollowsWhetherItIsRight(string answer, string passage)
+        {
+            GoTo("high_kings_seat_outskirts.riddle");
+            Game.Command("click Cliquez pour saisir votre réponse.");
+            Game.Command("type input " + answer);
+
+            Assert.Contains(passage, Game.Command("click ok"));
+        }
+
         [Fact]
         public void TheLuckRollGivesTheDiceToInkAndTheStoryFollowsTheScore()
         {
