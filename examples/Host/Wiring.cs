@@ -159,7 +159,13 @@ namespace LorroRa.Host
             if (type.IsClass && !typeof(UnityEngine.Object).IsAssignableFrom(type) && type.IsDefined(typeof(SerializableAttribute), false)
                 && type.GetConstructor(Type.EmptyTypes) != null)
             {
-                return Activator.CreateInstance(type);
+                // its own fields are deserialized the same way (a ShipList's ships: an empty list)
+                object made = Activator.CreateInstance(type);
+                foreach (FieldInfo f in Fields(type).Where(f => f.GetValue(made) == null))
+                {
+                    f.SetValue(made, Deserialized(f.FieldType));
+                }
+                return made;
             }
             return null;
         }

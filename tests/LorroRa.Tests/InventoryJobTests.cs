@@ -676,6 +676,21 @@ namespace LorroRa.Tests
         }
 
         [Fact]
+        public void ResumingAGameLeftAtSeaBringsBackTheShipAndThePassage()
+        {
+            BuyABarque();
+            Game.Command("click SetSail");
+            Game.Command("wait 3");
+            Game.Command("click menu");
+            Game.Command("click MENU PRINCIPAL");
+            Game.Command("wait 5");
+
+            Game.Command("click ResumeGame");
+            Assert.Contains("Votre navire largue les amarres", Game.Command("wait 6"));
+            Assert.Contains("At Sea", Game.Command("key P"));
+        }
+
+        [Fact]
         public void AShipLostAtSeaLeavesTheFleet()
         {
             BuyABarque();
