@@ -79,7 +79,11 @@ namespace LorroRa.Host
                     break;
                 case "axis":
                     string[] axis = arg.Split(' ');
-                    Input.SetAxis(axis[0], float.Parse(axis[axis.Length - 1], System.Globalization.CultureInfo.InvariantCulture));
+                    if (!float.TryParse(axis[axis.Length - 1], System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out float axisValue))
+                    {
+                        return "no axis value in " + arg + "\n";
+                    }
+                    Input.SetAxis(axis[0], axisValue);
                     break;
                 case "click":
                 case "rclick":
@@ -127,7 +131,11 @@ namespace LorroRa.Host
                     string value = parts.Length > 1 ? parts[1] : "";
                     if (field != null && field.GetComponent<Slider>() is Slider slider)
                     {
-                        slider.value = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
+                        if (!float.TryParse(value, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out float sliderValue))
+                        {
+                            return "no number " + value + "\n";
+                        }
+                        Logged(() => slider.value = sliderValue);
                         break;
                     }
                     if (field != null && field.GetComponent<TMPro.TMP_InputField>() is TMPro.TMP_InputField area)
@@ -151,7 +159,12 @@ namespace LorroRa.Host
                     });
                     break;
                 case "wait":
-                    Run(arg == "" ? 1f : float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture));
+                    float waitSeconds = 1f;
+                    if (arg != "" && !float.TryParse(arg, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out waitSeconds))
+                    {
+                        return "no time " + arg + "\n";
+                    }
+                    Run(waitSeconds);
                     return Screen();
                 case "screen":
                     return Screen();
