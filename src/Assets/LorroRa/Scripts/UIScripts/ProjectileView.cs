@@ -140,7 +140,7 @@ namespace LorroRa
                         break;
                     default:
                         Debug.Log("projectile skill hit!");
-                        if (config.GetTarget().GetComponent<CombatUnit>() != null)
+                        if (config.GetTarget() != null && config.GetTarget().GetComponent<CombatUnit>() != null)
                             config.GetTarget().GetComponent<CombatUnit>().OnArrowHit(config.originUnit);
                         break;
                 }
