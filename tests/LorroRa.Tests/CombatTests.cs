@@ -41,7 +41,7 @@ namespace LorroRa.Tests
 
         /// <summary>A new game with a hero of that profession (the creation screen's selector, then its slide's end), taken
         /// to the story's rat encounter, whose "COMBAT !" choice loads the battle.</summary>
-        private static string Battle(string profession = "Warrior", int stamina = 10)
+        private static string Battle(string profession = "Warrior", int stamina = 10, string skill = null)
         {
             foreach (string file in Directory.GetFiles(Application.persistentDataPath))
             {
@@ -72,6 +72,11 @@ namespace LorroRa.Tests
             Game.Run(8f);
             GamebookManager.Instance.SetValue("max_stamina", stamina);
             GamebookManager.Instance.SetValue("stamina", stamina);
+            if (skill != null)
+            {
+                GamebookManager.Instance.AddLearnedSkill(skill);
+                GamebookManager.Instance.AddSkill(skill);
+            }
             StoryController.Instance.GetStoryView().UpdateStoryPath("rat_encounter");
             Game.Run(1.5f);
             Game.Command("click COMBAT !");
@@ -257,6 +262,27 @@ namespace LorroRa.Tests
             Assert.True(rat == null || rat.HitPoints < hitPoints);
             Assert.Contains("Brannoc used Boule de feu on " + rat.Label, screen);
             Assert.True(rat == null || rat.FindBuffOfType<BurnBuff>() != null);
+        }
+
+        [Fact]
+        public void AnIceBoltIsCastOnlyOnAnEnemyWithinItsRange()
+        {
+            Battle("Mage", stamina: 40, skill: "ice_bolt");
+            Hex(Reachable(2, Hero.Cell).First(c => Enemies.All(e => e.Cell.GetDistance(c) > 4)));
+            Game.Run(2f);
+
+            Game.Command("click Skill2");
+            Hex(Nearest.Cell);
+            Assert.Equal(4, Hero.ActionPoints);
+
+            WaitForEnemyWithin(4);
+            EnemyUnit rat = Nearest;
+            Game.Command("click Skill2");
+            Hex(rat.Cell);
+            string screen = Game.Command("wait 3");
+
+            Assert.Equal(3, Hero.ActionPoints);
+            Assert.Contains("Brannoc used Trait de glace", screen);
         }
 
         [Fact]

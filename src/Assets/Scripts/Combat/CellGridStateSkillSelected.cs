@@ -93,7 +93,7 @@ public class CellGridStateSkillSelected : CellGridState
         }
         else if (_skill.target == Target.Cell && _skill.targetType == TargetType.None)
         {
-            if (_unit.Equals(unit)) return;
+            if (_unit.Equals(unit) || !_unitsInRange.Contains(unit)) return;
 
             var cellsAoE = FindAreaOfEffectBySkill(_skill, unit.Cell);
             var unitsAoE = FindTargetsByAreaOfEffect(cellsAoE);
@@ -118,8 +118,9 @@ public class CellGridStateSkillSelected : CellGridState
     public List<Unit> FindTargetsByAreaOfEffect(List<Cell> cellsAoE)
     {
         var unitsAoE = new List<Unit>();
-        foreach (var unit in _unitsInRange)
+        foreach (var unit in _cellGrid.Units)
         {
+            if (unit.PlayerNumber.Equals(_unit.PlayerNumber) || unit is AllyUnit) continue;
             if (cellsAoE.Contains(unit.Cell)) unitsAoE.Add(unit);
         }
 
