@@ -158,7 +158,11 @@ namespace LorroRa
                 return;
             }
 
-            OnLoseAllItems();
+            // Check for the Yrindi Premonition quest
+            if (backpack.HasItem("yrindi_spear"))
+            {
+                GamebookManager.Instance.LoseYrindiSpear();
+            }
 
             backpack.RemoveAllItems();
 
