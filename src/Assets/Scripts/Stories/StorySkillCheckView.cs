@@ -268,7 +268,7 @@ namespace LorroRa
 
 			if (this.autoSuccessChoice == null)
 			{
-				yield return null;
+				yield break;
 			}
 			this.story.OnCompletedSkillCheck(true, this.autoSuccessChoice);
 		}
