@@ -77,7 +77,7 @@ namespace LorroRa.Helpers
             int number = GetNumberAtEndOfString(str);
             if (number.ToString() != "0" && number.ToString() != "1" && number.ToString() != "")
             {
-                title = str.Substring(0, str.Length - number.ToString().Length);
+                title = str.TrimEnd("0123456789".ToCharArray());
             }
 
             return title;
