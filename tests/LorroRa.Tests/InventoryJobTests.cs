@@ -516,7 +516,7 @@ namespace LorroRa.Tests
         [Theory]
         [InlineData(1, "sword", null)]
         [InlineData(2, "sword", "fine_sword")]
-        [InlineData(11, "fine_sword", "sword")]
+        [InlineData(12, "fine_sword", "sword")]
         public void TheForgesRollsBreakTheBladeOrMakeItOneStepBetterOrWorse(int seed, string blade, string made)
         {
             ItemList rewards = Resources.Load<ItemList>("Data/ForgeRewards");

@@ -53,9 +53,9 @@ public class DiceProbabilityHelper
 
     public static int Roll(int diceAmount)
     {
-        var minimum = diceAmount;
-        var maximum = diceAmount * 6 + 1;
+        var total = 0;
+        for (var i = 0; i < diceAmount; i++) total += UnityEngine.Random.Range(1, 7);
 
-        return UnityEngine.Random.Range(minimum, maximum);
+        return total;
     }
 }
