@@ -120,9 +120,13 @@ namespace LorroRa {
         public int GetItemQty (string itemID) {
             if (!HasItem(itemID)) return 0;
 
-            ItemSlotView slot = GetFirstItemSlotWithItemByItemID(itemID);
-            if (slot == null) return 0;
-            return slot.GetAmount();
+            int qty = 0;
+            foreach (T slot in InventorySlots) {
+                if (slot.Item != null && slot.Item.id.Equals(itemID)) {
+                    qty += slot.GetAmount();
+                }
+            }
+            return qty;
         }
         public void ReduceItemQty (string itemID) {
             if (!HasItem(itemID)) return;
