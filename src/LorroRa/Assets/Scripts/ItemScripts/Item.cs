@@ -92,7 +92,7 @@ namespace LorroRa
                 return false;
 
             // aeonian_flute_quest - the player should have a 1/6 chance to keep the Flute of Aeon after being robbed of their items.
-            return !IsAeonianFlute() || DiceProbabilityHelper.Roll(1) >= 6; //using balance is damn hard
+            return !IsAeonianFlute() || DiceProbabilityHelper.Roll(1) < 6; //using balance is damn hard
         }
 
         public bool IsYrindiSpear()
