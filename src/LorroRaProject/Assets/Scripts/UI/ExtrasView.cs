@@ -31,6 +31,7 @@ namespace LorroRa
 
         private StringBuilder sb = new StringBuilder();
         private Dictionary<string, CategoryProgression> categoryProgressions = new Dictionary<string, CategoryProgression>();
+        private Dictionary<string, List<Achievement>> categoryAchievements = new Dictionary<string, List<Achievement>>();
 
 
 
@@ -215,6 +216,7 @@ namespace LorroRa
         {
             int total = 0;
             int unlocked = 0;
+            List<Achievement> categoryItems = new List<Achievement>();
             GameObject catLabel = Instantiate(achCategoryLabel, achievementsContent);
             Text[] catTexts = catLabel.GetComponentsInChildren<Text>();
             catTexts[0].text = title + ":";
@@ -236,6 +238,7 @@ namespace LorroRa
                 if (achievement.type == type)
                 {
                     total++;
+                    categoryItems.Add(achievement);
                     if (LocalStorage.IsAchievementUnlocked(achievement.id))
                         unlocked++;
                     AchievementView view = Instantiate(achievementPrefab, achievementsContent);
@@ -251,6 +254,7 @@ namespace LorroRa
                 Unlocked = unlocked
             };
             categoryProgressions[title] = progression;
+            categoryAchievements[title] = categoryItems;
         }
 
         private void InitAchievementsGroupedByLocation()
@@ -280,6 +284,7 @@ namespace LorroRa
                 
                 int total = 0;
                 int unlocked = 0;
+                List<Achievement> categoryItems = new List<Achievement>();
                 
                 GameObject catLabel = Instantiate(achCategoryLabel, achievementsContent);
                 Text locTxt = catLabel.GetComponentInChildren<Text>();
@@ -299,6 +304,7 @@ namespace LorroRa
 
                         total++;
                         catCount++;
+                        categoryItems.Add(achievement);
                         if (LocalStorage.IsAchievementUnlocked(achievement.id))
                             unlocked++;
 
@@ -325,6 +331,7 @@ namespace LorroRa
                     Unlocked = unlocked
                 };
                 categoryProgressions[locationName] = progression;
+                categoryAchievements[locationName] = categoryItems;
             }
         }
 
@@ -365,7 +372,13 @@ namespace LorroRa
             {
                 string categoryName = kvp.Key;
                 CategoryProgression progression = kvp.Value;
-                progression.ProgressText.text = ConstructProgressionMsg(progression.Total, progression.Unlocked);
+                int unlocked = 0;
+                foreach (Achievement achievement in categoryAchievements[categoryName])
+                {
+                    if (LocalStorage.IsAchievementUnlocked(achievement.id))
+                        unlocked++;
+                }
+                progression.ProgressText.text = ConstructProgressionMsg(progression.Total, unlocked);
                 progression.ProgressText.color = new Color(
                     progression.ProgressText.color.r,
                     progression.ProgressText.color.g,
