@@ -68,6 +68,7 @@ namespace LorroRa
                 quickSave.GetComponentInChildren<Text>().text = "Sauve rapide".ToUpper();
             }
 
+            isQuickSaveExisting = true;
             if (MonoSingleton<GameSaveManager>.Instance.Storage.FindQuickSave() == null)
             {
                 isQuickSaveExisting = false;
