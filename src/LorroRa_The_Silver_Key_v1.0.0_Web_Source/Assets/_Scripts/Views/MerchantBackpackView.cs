@@ -41,7 +41,7 @@ namespace LorroRa
                 return;
             }
 
-            if (merchant.FindItemByReference(item.Item) == null)
+            if (merchant.FindItemByReference(item.Item) == null && item.Item.sellValue <= 0)
             {
                 return;
             }
@@ -72,7 +72,7 @@ namespace LorroRa
 
         public void SellItem(ItemSlotView item)
         {
-            if (merchant.FindItemByReference(item.Item) == null)
+            if (merchant.FindItemByReference(item.Item) == null && item.Item.sellValue <= 0)
             {
                 return;
             }
