@@ -1177,7 +1177,7 @@ namespace LorroRa
             {
                 SetBrawlerBuffTarget();
                 return;
-            } else if (enemiesInBrawlerRange.Count > 0) {
+            } else {
                 UnsetBrawlerBuffTarget();
             }
         }
