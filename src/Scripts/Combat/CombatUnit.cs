@@ -396,7 +396,9 @@ namespace LorroRa
                 {
                     other.GetComponent<CombatUnit>().PlayMeleeHitSound();
                 }
+                var hitPointsBefore = HitPoints;
                 DealAttackDamage(other, isCritHitSuccessful);
+                damage = hitPointsBefore - HitPoints;
             }
 
             OnUnitAttacked(this, new AttackEventArgs(other, this, damage));
