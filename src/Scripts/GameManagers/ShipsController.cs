@@ -266,7 +266,7 @@ namespace LorroRa
             if (sailingShip == null)
                 return;
 
-            if (sailingShip.crew == CrewQuality.Excellent)
+            if (sailingShip.crew == CrewQuality.Excellent && value > 0)
                 return;
 
             bool isNegative = value > 0 ? false : true;
