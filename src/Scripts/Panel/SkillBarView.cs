@@ -69,6 +69,9 @@ namespace LorroRa {
 
         private void OnDisable() {
             OnSelectUIUnsubscribe();
+        }
+
+        private void OnDestroy() {
             CellGrid.UnitAdded -= OnUnitAdded;
             CellGrid.TurnEnded -= OnTurnEnded;
             CellGrid.GameStarted -= OnGameStarted;
