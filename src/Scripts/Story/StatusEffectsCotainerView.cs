@@ -43,7 +43,13 @@ namespace LorroRa {
             }
         }
 
-        private void OnEnable() => GamebookManager.Instance.OnStatusEffectsUpdated += RefreshView;
+        private void OnEnable() {
+            GamebookManager.Instance.OnStatusEffectsUpdated += RefreshView;
+            if (unit != null) {
+                RemoveAllListeners();
+                AssignListeners();
+            }
+        }
 
         private void OnDisable() {
             GamebookManager.Instance.OnStatusEffectsUpdated -= RefreshView;
