@@ -285,7 +285,7 @@ namespace LorroRa
             int indexFoundUnit = 0;
 
             bool wasFound = false;
-            for (int i = 0; i < indexLastUnit; i++)
+            for (int i = 0; i <= indexLastUnit; i++)
             {
                 if (currentPlayer + 1 == unitPortraits[i].PlayerNumber)
                 {
