@@ -22,7 +22,7 @@ namespace LorroRa
             Vector2 viewSize = view.rect.size;
 
             // the item's position measured from the content's bottom-left corner
-            Vector3 offset = item.position - content.position;
+            Vector3 offset = Vector3.Scale(content.InverseTransformPoint(item.position), scale);
             Vector2 fromCorner = new Vector2(offset.x - contentRect.xMin * scale.x, offset.y - contentRect.yMin * scale.y);
 
             Vector2 position = scrollRect.normalizedPosition;

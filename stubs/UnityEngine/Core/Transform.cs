@@ -201,6 +201,12 @@ namespace UnityEngine
             return position + Vector3.Scale(p, m_LocalScale);
         }
 
+        public Vector3 InverseTransformPoint(Vector3 p)
+        {
+            Vector3 d = p - position;
+            return new Vector3(d.x / m_LocalScale.x, d.y / m_LocalScale.y, d.z / m_LocalScale.z);
+        }
+
         public IEnumerator GetEnumerator()
         {
             return children.ToList().GetEnumerator();
