@@ -359,9 +359,9 @@ namespace LorroRa
             }
 
             shouldOpenEmptyScreen = buyValueSum == 0 && sellValueSum == 0;
-            ticketsMarketView.noTicketsForSale.gameObject.SetActive(shouldOpenEmptyScreen);
+            ticketsMarketView.noTicketsForSale.gameObject.SetActive(ticketsMarketView.itemsToSell.Sum(i => i.buyValue) == 0 && ticketsMarketView.itemsToSell.Sum(i => i.sellValue) == 0);
             shipMarketView.noShipsForSale.gameObject.SetActive(shouldOpenEmptyScreen);
-            crewShopView.noShipsForSale.gameObject.SetActive(shouldOpenEmptyScreen);
+            crewShopView.noShipsForSale.gameObject.SetActive(crewShopView.itemsToSell.Sum(i => i.buyValue) == 0 && crewShopView.itemsToSell.Sum(i => i.sellValue) == 0);
         }
 
         public void OnTabButtonClick(GameObject clickedTab)
