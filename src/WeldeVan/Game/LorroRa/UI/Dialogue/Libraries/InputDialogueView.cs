@@ -45,7 +45,7 @@ namespace LorroRa
         // bind with button enabling manual confirmation
         public void Confirm()
         {
-            OnCloseButtonClick();
+            OnOKButtonClick();
         }
 
         public virtual void OnOKButtonClick()
