@@ -235,7 +235,7 @@ namespace LorroRa{
         }
         public bool HasGoldenWeapon(){
             if(InventoryController.Instance == null) return false;
-            return (InventoryController.Instance.backpack.HasItem("enchanted_sword") || InventoryController.Instance.backpack.HasItem("golden_katana") || InventoryController.Instance.backpack.HasItem("gold_dagger") || InventoryController.Instance.inventory.HasItem("enchanted_sword"));
+            return (InventoryController.Instance.backpack.HasItem("enchanted_sword") || InventoryController.Instance.backpack.HasItem("golden_katana") || InventoryController.Instance.backpack.HasItem("gold_dagger") || InventoryController.Instance.inventory.HasItem("enchanted_sword") || InventoryController.Instance.inventory.HasItem("golden_katana") || InventoryController.Instance.inventory.HasItem("gold_dagger"));
         }
         public int GetTotalItemsCarried(){
             int backpackItems = InventoryController.Instance.backpack.GetTotalItemsCarried();
