@@ -1,6 +1,6 @@
 // Stand-in for Unity's UnityEngine.Playables and UnityEngine.Timeline: the types that src's ProCamera2D timeline clip
-// and track (src/Assets/Resources/BuffsAsset.cs) derive from and call, as plain objects. No timeline is ever played:
-// a graph only holds the playables created in it, with their behaviours, inputs and a time.
+// and track (src/Documents/code/PC2DAddOrRemoveCameraTargetBehaviour.cs) derive from and call, as plain objects. No
+// timeline is ever played: a graph only holds the playables created in it, with their behaviours, inputs and a time.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Playables;
