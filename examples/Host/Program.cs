@@ -79,7 +79,7 @@ namespace LorroRa.Host
                     break;
                 case "axis":
                     string[] axis = arg.Split(' ');
-                    if (!float.TryParse(axis[axis.Length - 1], System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out float axisValue))
+                    if (!float.TryParse(axis[axis.Length - 1], System.Globalization.CultureInfo.InvariantCulture, out float axisValue))
                     {
                         return "no axis value in " + arg + "\n";
                     }
@@ -131,7 +131,7 @@ namespace LorroRa.Host
                     string value = parts.Length > 1 ? parts[1] : "";
                     if (field != null && field.GetComponent<Slider>() is Slider slider)
                     {
-                        if (!float.TryParse(value, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out float sliderValue))
+                        if (!float.TryParse(value, System.Globalization.CultureInfo.InvariantCulture, out float sliderValue))
                         {
                             return "no number " + value + "\n";
                         }
@@ -160,7 +160,7 @@ namespace LorroRa.Host
                     break;
                 case "wait":
                     float waitSeconds = 1f;
-                    if (arg != "" && !float.TryParse(arg, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out waitSeconds))
+                    if (arg != "" && !float.TryParse(arg, System.Globalization.CultureInfo.InvariantCulture, out waitSeconds))
                     {
                         return "no time " + arg + "\n";
                     }
