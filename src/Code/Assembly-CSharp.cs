@@ -433,14 +433,14 @@ namespace LorroRa
 		{
 			if (InventoryController.Instance.draggedItem.IsDragged && merchantDialogue.isVisible)
 			{
-				if (!((Component)dropArea).gameObject.activeSelf)
+				if (!dropArea.gameObject.activeSelf)
 				{
-					((Component)dropArea).gameObject.SetActive(true);
+					dropArea.gameObject.SetActive(true);
 				}
 			}
-			else if (((Component)dropArea).gameObject.activeSelf)
+			else if (dropArea.gameObject.activeSelf)
 			{
-				((Component)dropArea).gameObject.SetActive(false);
+				dropArea.gameObject.SetActive(false);
 			}
 		}
 	}
@@ -468,7 +468,7 @@ namespace LorroRa
 		private void Start()
 		{
 			Hide();
-			((Behaviour)graphicPulser).enabled = false;
+			graphicPulser.enabled = false;
 		}
 
 		private void Update()
@@ -503,7 +503,7 @@ namespace LorroRa
 
 		private void SetPulsing(bool isPulsing)
 		{
-			((Behaviour)graphicPulser).enabled = isPulsing;
+			graphicPulser.enabled = isPulsing;
 		}
 
 		private void FadeIn(float time = 1f)
@@ -651,8 +651,8 @@ namespace LorroRa
 			layoutElement = GetComponent<LayoutElement>();
 			tween.OnChange += OnChange;
 			alphaTween.OnChange += OnAlphaChange;
-			((Graphic)avatar).material = new Material(((Graphic)avatar).material);
-			material = ((Graphic)avatar).material;
+			avatar.material = new Material(avatar.material);
+			material = avatar.material;
 			SetNormalColor();
 		}
 
@@ -756,12 +756,12 @@ namespace LorroRa
 			if (combatUnit.Label.ToLower().Equals("the enemy"))
 			{
 				SetDarkenColor();
-				TransformHelper.FlipHorizontal(((Component)avatar).transform);
+				TransformHelper.FlipHorizontal(avatar.transform);
 			}
 			if (combatUnit.Label.ToLower().Equals("the living rage"))
 			{
 				SetRagingColor();
-				TransformHelper.FlipHorizontal(((Component)avatar).transform);
+				TransformHelper.FlipHorizontal(avatar.transform);
 			}
 			title.text = combatUnit.Label;
 			statusEffects.Init(CombatUnit);

@@ -26,7 +26,7 @@ namespace LorroRa
         public void Consume(GamebookManager gm)
         {
             if (gm.CharacterHasBuff(Buff.id))
-                Debug.LogWarning("Already has temp effect: " + ((Object)Buff).name);
+                Debug.LogWarning("Already has temp effect: " + Buff.name);
             else
                 gm.AddBuff(Buff.id);
         }
