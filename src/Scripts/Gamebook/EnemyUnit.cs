@@ -37,11 +37,11 @@ namespace LorroRa
 			base.OnAttackDamageDealt(defender);
 			if ((enemyID.Equals("hangman") && defender is HeroUnit))
 			{
-				((defender as HeroUnit)!).OnShadowbaneHit();
+				((defender as HeroUnit)).OnShadowbaneHit();
 			}
 			if (enemyID.Equals("lightning_bird"))
 			{
-				((defender as CombatUnit)!).OnLightningStrikeHit(this, 14);
+				((defender as CombatUnit)).OnLightningStrikeHit(this, 14);
 			}
 			if ((enemyID.Equals("nyar_tracker") && defender is HeroUnit))
 			{
@@ -51,11 +51,11 @@ namespace LorroRa
 					break;
 				case 3:
 				case 4:
-					CastEntanglingBolas((defender as HeroUnit)!);
+					CastEntanglingBolas((defender as HeroUnit));
 					break;
 				case 2:
 				case 5:
-					CastVenomousJab((defender as HeroUnit)!);
+					CastVenomousJab((defender as HeroUnit));
 					break;
 				}
 			}
@@ -63,12 +63,12 @@ namespace LorroRa
 
 		public void ShadowFall(Unit other)
 		{
-			(other as HeroUnit)!.OnShadowfallHit(this);
+			(other as HeroUnit).OnShadowfallHit(this);
 		}
 
 		public void WaterTorrent(Unit other)
 		{
-			(other as HeroUnit)!.OnWaterTorrentHit(this);
+			(other as HeroUnit).OnWaterTorrentHit(this);
 		}
 
 		public void StunningBlow()
@@ -79,7 +79,7 @@ namespace LorroRa
 		{
 			Shake(transform.position + new Vector3(2f, 0f, 0f), 0.15f, 4f, 0.1f);
 			Vector3 vector = new Vector3(transform.position.x, transform.position.y + 4f, transform.position.z);
-			VFXManager.Instance.Shoot("FireballMissile", vector, new ProjectileParams(other.transform.position, MonoSingleton<GamebookManager>.Instance.GetSkillByID("fireball")!, other, this));
+			VFXManager.Instance.Shoot("FireballMissile", vector, new ProjectileParams(other.transform.position, MonoSingleton<GamebookManager>.Instance.GetSkillByID("fireball"), other, this));
 			MonoSingleton<SoundManager>.Instance.PlaySingle("Fire Spell 02");
 			UpdateStateIfFinished();
 		}
@@ -98,7 +98,7 @@ namespace LorroRa
 				{
 					yield return 0;
 				}
-				(item as CombatUnit)!.OnCracklingArmourHit(this, difficulty);
+				(item as CombatUnit).OnCracklingArmourHit(this, difficulty);
 				yield return new WaitForSeconds(0.2f);
 			}
 		}
@@ -117,7 +117,7 @@ namespace LorroRa
 				{
 					yield return 0;
 				}
-				(item as CombatUnit)!.OnLightningStrikeHit(this, difficulty);
+				(item as CombatUnit).OnLightningStrikeHit(this, difficulty);
 				yield return new WaitForSeconds(0.2f);
 			}
 		}
@@ -186,18 +186,18 @@ namespace LorroRa
 			}
 			if (enemyID.Equals("toad_demon") && !IsStunned() && (currentRound + 1 == 1 || (currentRound + 1) % 2 == 0))
 			{
-				Skill skillByID = MonoSingleton<GamebookManager>.Instance.GetSkillByID("poisonous_vial")!;
-				PoisonousVial(skillByID, heroUnit);
+				Skill poisonousVial = MonoSingleton<GamebookManager>.Instance.GetSkillByID("poisonous_vial");
+				PoisonousVial(poisonousVial, heroUnit);
 			}
 			if (enemyID.Equals("serpent") && !IsStunned() && (currentRound + 1 == 1 || (currentRound + 1) % 2 == 0))
 			{
-				Skill skillByID2 = MonoSingleton<GamebookManager>.Instance.GetSkillByID("poisonous_vial")!;
-				PoisonousVial(skillByID2, heroUnit);
+				Skill poisonousVial = MonoSingleton<GamebookManager>.Instance.GetSkillByID("poisonous_vial");
+				PoisonousVial(poisonousVial, heroUnit);
 			}
 			if (enemyID.Equals("tsuchigumo") && !IsStunned() && (currentRound + 1 == 1 || (currentRound + 1) % 2 == 0))
 			{
-				Skill skillByID3 = MonoSingleton<GamebookManager>.Instance.GetSkillByID("poisonous_vial")!;
-				PoisonousVial(skillByID3, heroUnit);
+				Skill poisonousVial = MonoSingleton<GamebookManager>.Instance.GetSkillByID("poisonous_vial");
+				PoisonousVial(poisonousVial, heroUnit);
 			}
 			if (enemyID.Equals("thunder_beast"))
 			{
@@ -205,13 +205,12 @@ namespace LorroRa
 			}
 			if (enemyID.Equals("mujina") && !IsStunned() && (currentRound + 1 == 1 || (currentRound + 1) % 5 == 0))
 			{
-				Skill skillByID4 = MonoSingleton<GamebookManager>.Instance.GetSkillByID("curse")!;
-				Curse(skillByID4, heroUnit, -6);
+				Skill curse = MonoSingleton<GamebookManager>.Instance.GetSkillByID("curse");
+				Curse(curse, heroUnit, -6);
 			}
 			if (enemyID.Equals("the_enemy") && !IsStunned())
 			{
-				int num = RollDice(1);
-				switch (num)
+				switch (RollDice(1))
 				{
 				case 1:
 				case 2:
@@ -221,16 +220,16 @@ namespace LorroRa
 				case 4:
 					if (HitPoints < TotalHitPoints)
 					{
-						Skill skillByID6 = MonoSingleton<GamebookManager>.Instance.GetSkillByID("restore")!;
-						StartCoroutine(Restore(skillByID6, new List<Unit> { this }, 4));
+						Skill restore = MonoSingleton<GamebookManager>.Instance.GetSkillByID("restore");
+						StartCoroutine(Restore(restore, new List<Unit> { this }, 4));
 					}
 					break;
 				case 5:
 				{
-					Skill skillByID5 = MonoSingleton<GamebookManager>.Instance.GetSkillByID("cleansing_flame")!;
-					if (IsUnitWithinSkillRange(heroUnit, Cell, skillByID5.minRange, skillByID5.maxRange))
+					Skill cleansingFlame = MonoSingleton<GamebookManager>.Instance.GetSkillByID("cleansing_flame");
+					if (IsUnitWithinSkillRange(heroUnit, Cell, cleansingFlame.minRange, cleansingFlame.maxRange))
 					{
-						CleansingFlame(skillByID5, heroUnit);
+						CleansingFlame(cleansingFlame, heroUnit);
 					}
 					break;
 				}
@@ -238,8 +237,7 @@ namespace LorroRa
 			}
 			if (enemyID.Equals("baron_moonshine") && !IsStunned())
 			{
-				int num2 = RollDice(1);
-				switch (num2)
+				switch (RollDice(1))
 				{
 				case 1:
 					CastWeakanedAssault(heroUnit);
@@ -258,8 +256,7 @@ namespace LorroRa
 			}
 			if (enemyID.Equals("namagal_human") && !IsStunned())
 			{
-				int num3 = RollDice(1);
-				switch (num3)
+				switch (RollDice(1))
 				{
 				case 2:
 					SetObfuscationBlessingStatus();
@@ -282,8 +279,8 @@ namespace LorroRa
 		private void CastRejuvination()
 		{
 			CombatController.Instance.Log(MsgUsedSkill(this, null, "Rejuvination"));
-			Skill skillByID = MonoSingleton<GamebookManager>.Instance.GetSkillByID("restore")!;
-			StartCoroutine(Restore(skillByID, new List<Unit> { this }, RollDice(2)));
+			Skill restore = MonoSingleton<GamebookManager>.Instance.GetSkillByID("restore");
+			StartCoroutine(Restore(restore, new List<Unit> { this }, RollDice(2)));
 		}
 
 		private void CastVitalityDrain(HeroUnit other)
@@ -328,7 +325,7 @@ namespace LorroRa
 			CombatController.Instance.Log(MsgUsedSkill(this, other, "Poisonous Jab"));
 			VFXManager.Instance.Play("PoisonExplosion", other);
 			MonoSingleton<SoundManager>.Instance.PlaySingle("Poison");
-			other.OnPoisoned(MonoSingleton<GamebookManager>.Instance.GetSkillByID("poisonous_vial")!.duration);
+			other.OnPoisoned(MonoSingleton<GamebookManager>.Instance.GetSkillByID("poisonous_vial").duration);
 			UpdateStateIfFinished();
 		}
 
@@ -410,39 +407,39 @@ namespace LorroRa
 			}
 			if (enemyID.Equals("irmak_spectre"))
 			{
-				(defender as HeroUnit)!.OnPacifyHit(this);
+				(defender as HeroUnit).OnPacifyHit(this);
 			}
 			if (enemyID.Equals("kaschuf"))
 			{
-				(defender as HeroUnit)!.OnStunningBlowHit(this, 14);
+				(defender as HeroUnit).OnStunningBlowHit(this, 14);
 			}
 			if (enemyID.Equals("vampire_uttaku"))
 			{
-				(defender as HeroUnit)!.SetWeakened(1, 20, true);
+				(defender as HeroUnit).SetWeakened(1, 20, true);
 			}
 			if (enemyID.Equals("big_boy"))
 			{
-				(defender as HeroUnit)!.OnStunningBlowHit(this, 16);
+				(defender as HeroUnit).OnStunningBlowHit(this, 16);
 			}
 			if (enemyID.Equals("bull"))
 			{
-				(defender as HeroUnit)!.OnBleedAttackHit(this, 14);
+				(defender as HeroUnit).OnBleedAttackHit(this, 14);
 			}
 			if (enemyID.Equals("flying_head"))
 			{
-				(defender as HeroUnit)!.OnBleedAttackHit(this, 14);
+				(defender as HeroUnit).OnBleedAttackHit(this, 14);
 			}
 			if (enemyID.Equals("chon_chon"))
 			{
-				(defender as HeroUnit)!.OnBleedAttackHit(this, 17);
+				(defender as HeroUnit).OnBleedAttackHit(this, 17);
 			}
 			if (enemyID.Equals("snow_wolf"))
 			{
-				(defender as HeroUnit)!.OnBleedAttackHit(this, 14);
+				(defender as HeroUnit).OnBleedAttackHit(this, 14);
 			}
 			if (enemyID.Equals("demon_salakar"))
 			{
-				(defender as HeroUnit)!.OnBleedAttackHit(this, 22);
+				(defender as HeroUnit).OnBleedAttackHit(this, 22);
 			}
 		}
 

@@ -46,7 +46,7 @@ namespace LorroRa
 				{
 					Transform obstacle = ObstaclesParent.GetChild(k);
 					Vector3 bounds = getBounds(obstacle);
-					Cell cell3 = cells!.OrderBy((Cell h) => Math.Abs((h.transform.position - obstacle.transform.position).magnitude)).First();
+					Cell cell3 = cells.OrderBy((Cell h) => Math.Abs((h.transform.position - obstacle.transform.position).magnitude)).First();
 					if (!cell3.IsTaken)
 					{
 						cell3.IsTaken = true;
@@ -62,11 +62,11 @@ namespace LorroRa
 			List<float> coordsOfOversizedobstacles = new List<float>();
 			for (int l = 0; l < Amount; l++)
 			{
-				List<Cell> list2 = cells!.FindAll((Cell h) => !h.GetComponent<Cell>().IsTaken);
-				list2 = list2!.OrderBy((Cell h) => _rnd!.Next()).ToList();
-				for (int i = 0; i < list2!.Count; i++)
+				List<Cell> list2 = cells.FindAll((Cell h) => !h.GetComponent<Cell>().IsTaken);
+				list2 = list2.OrderBy((Cell h) => _rnd.Next()).ToList();
+				for (int i = 0; i < list2.Count; i++)
 				{
-					Cell cell = list2!.ElementAt(i);
+					Cell cell = list2.ElementAt(i);
 					if (cell.OffsetCoord.x == 0f)
 					{
 						Debug.Log("Was in the far right bounds!");
@@ -80,7 +80,7 @@ namespace LorroRa
 					if (props[l].isOversized)
 					{
 						Cell neighbourByDirectionIndex = cell.GetComponent<CombatHexagon>().GetNeighbourByDirectionIndex(list2, (int)props[l].hexOffset);
-						if (neighbourByDirectionIndex == null || neighbourByDirectionIndex!.IsTaken || coordsOfOversizedobstacles.Contains(neighbourByDirectionIndex.OffsetCoord.x))
+						if (neighbourByDirectionIndex == null || neighbourByDirectionIndex.IsTaken || coordsOfOversizedobstacles.Contains(neighbourByDirectionIndex.OffsetCoord.x))
 						{
 							continue;
 						}
@@ -114,30 +114,30 @@ namespace LorroRa
 			List<Cell> cells = CellGrid.Cells;
 			for (int j = 0; j < terrain.Count; j++)
 			{
-				List<Cell> list = cells!.FindAll((Cell h) => !h.GetComponent<Cell>().IsTaken && !h.GetComponent<Cell>().HasModifier);
-				list = list!.OrderBy((Cell h) => _rnd!.Next()).ToList();
-				for (int i = 0; i < list!.Count; i++)
+				List<Cell> list = cells.FindAll((Cell h) => !h.GetComponent<Cell>().IsTaken && !h.GetComponent<Cell>().HasModifier);
+				list = list.OrderBy((Cell h) => _rnd.Next()).ToList();
+				for (int i = 0; i < list.Count; i++)
 				{
 					Cell cell = list![i];
 					List<Cell> neighbours = cell.GetComponent<CombatHexagon>().GetNeighbours(list);
-					if (neighbours!.Count < terrain[j].amount)
+					if (neighbours.Count < terrain[j].amount)
 					{
 						continue;
 					}
-					neighbours!.Add(cell);
-					int num = 0;
-					for (int num2 = neighbours!.Count - 1; num2 >= 0; num2--)
+					neighbours.Add(cell);
+					int placed = 0;
+					for (int k = neighbours.Count - 1; k >= 0; k--)
 					{
-						if (!neighbours[num2].IsTaken && !neighbours[num2].HasModifier)
+						if (!neighbours[k].IsTaken && !neighbours[k].HasModifier)
 						{
-							neighbours[num2].MovementCost = terrain[j].movementSpeedCost;
-							neighbours[num2].HasModifier = true;
-							neighbours[num2].GetComponent<CombatHexagon>().TerrainModifier = terrain[j];
-							GameObject gameObject = UnityEngine.Object.Instantiate(TerrainPrefab, neighbours[num2].transform.position, Quaternion.identity, TerrainModifierParent);
+							neighbours[k].MovementCost = terrain[j].movementSpeedCost;
+							neighbours[k].HasModifier = true;
+							neighbours[k].GetComponent<CombatHexagon>().TerrainModifier = terrain[j];
+							GameObject gameObject = UnityEngine.Object.Instantiate(TerrainPrefab, neighbours[k].transform.position, Quaternion.identity, TerrainModifierParent);
 							gameObject.GetComponent<SpriteRenderer>().sprite = terrain[j].image;
 							gameObject.GetComponent<TerrainPropView>().SetIdleAnimation(terrain[j].isAnimated);
-							num++;
-							if (num == terrain[j].amount)
+							placed++;
+							if (placed == terrain[j].amount)
 							{
 								break;
 							}
@@ -160,7 +160,7 @@ namespace LorroRa
 
 		private Cell? GetCellByCoordinates(int x, int y)
 		{
-			foreach (Cell cell in CellGrid.Cells!)
+			foreach (Cell cell in CellGrid.Cells)
 			{
 				if (cell.OffsetCoord == new Vector2(x, y))
 				{

@@ -179,8 +179,7 @@ namespace LorroRa
 			}
 			int costByState = GetCostByState(sender);
 			int distance = _combatUnit.Cell.GetDistance(sender as Cell);
-			bool flag = IsValidTarget(sender);
-			RefreshView(costByState, -1f, distance, 0, flag);
+			RefreshView(costByState, -1f, distance, 0, IsValidTarget(sender));
 			Show();
 		}
 
@@ -212,8 +211,7 @@ namespace LorroRa
 			int distance = _combatUnit.Cell.GetDistance(unit.Cell);
 			int attackRange = _combatUnit.AttackRange;
 			float chanceToHitByState = GetChanceToHitByState(unit);
-			bool flag = IsValidTarget(sender);
-			RefreshView(costByState, chanceToHitByState, distance, attackRange, flag);
+			RefreshView(costByState, chanceToHitByState, distance, attackRange, IsValidTarget(sender));
 			Show();
 		}
 

@@ -66,30 +66,30 @@ namespace LorroRa
 		{
 			float canvasScaleFactor = CanvasPositionHelper.Instance.GetCanvasScaleFactor();
 			Vector3 position = targetRectTransform.position;
-			float num = targetRectTransform.rect.height / canvasScaleFactor;
-			float num2 = targetRectTransform.rect.width / canvasScaleFactor;
-			float num3 = rectTransform.rect.width / canvasScaleFactor;
-			float num4 = rectTransform.rect.height / canvasScaleFactor;
-			position.y -= num / 2f + num4 / 2f + offset / canvasScaleFactor;
+			float targetHeight = targetRectTransform.rect.height / canvasScaleFactor;
+			float targetWidth = targetRectTransform.rect.width / canvasScaleFactor;
+			float width = rectTransform.rect.width / canvasScaleFactor;
+			float height = rectTransform.rect.height / canvasScaleFactor;
+			position.y -= targetHeight / 2f + height / 2f + offset / canvasScaleFactor;
 			rectTransform.position = position;
-			Vector3[] array = new Vector3[4];
-			GetComponent<RectTransform>().GetWorldCorners(array);
-			for (int i = 0; i < array.Length; i++)
+			Vector3[] corners = new Vector3[4];
+			GetComponent<RectTransform>().GetWorldCorners(corners);
+			for (int i = 0; i < corners.Length; i++)
 			{
-				array[i] = CanvasPositionHelper.Instance.WorldToCanvasPosition(array[i], null);
+				corners[i] = CanvasPositionHelper.Instance.WorldToCanvasPosition(corners[i], null);
 			}
-			if (!screenRect.Contains(new Vector2(array[3].x, 0f)))
+			if (!screenRect.Contains(new Vector2(corners[3].x, 0f)))
 			{
-				position.x -= num3 / 2f - num2 / 2f;
+				position.x -= width / 2f - targetWidth / 2f;
 			}
-			else if (!screenRect.Contains(new Vector2(array[0].x, 0f)))
+			else if (!screenRect.Contains(new Vector2(corners[0].x, 0f)))
 			{
-				position.x += num3 / 2f - num2 / 2f;
+				position.x += width / 2f - targetWidth / 2f;
 			}
-			if (!screenRect.Contains(new Vector2(0f, array[3].y)))
+			if (!screenRect.Contains(new Vector2(0f, corners[3].y)))
 			{
-				position.y += num;
-				position.y += num4;
+				position.y += targetHeight;
+				position.y += height;
 				position.y += offset / canvasScaleFactor * 2f;
 			}
 			rectTransform.position = position;
