@@ -381,13 +381,13 @@ namespace LorroRa
 			SetEnemyInitialStatusBasedOnStory(enemyID);
 			if (enemyID.Equals("the_enemy"))
 			{
-				unitHighlighter.gameObject.SetActive(value: false);
+				unitHighlighter.gameObject.SetActive(false);
 				unitHighlighter = CharacterController.Instance.InitCharacterUnit(base.transform);
 				unitHighlighter.SetDarkenColor();
 			}
 			if (enemyID.Equals("the_living_rage"))
 			{
-				unitHighlighter.gameObject.SetActive(value: false);
+				unitHighlighter.gameObject.SetActive(false);
 				unitHighlighter = CharacterController.Instance.InitCharacterUnit(base.transform);
 				unitHighlighter.SetRagingColor();
 				HitPoints = CombatController.Instance.GetPlayerUnit().TotalHitPoints;

@@ -27,7 +27,7 @@ namespace LorroRa
 				{
 					GameObject gameObject = Object.Instantiate(HexagonPrefab);
 					Vector3 cellDimensions = gameObject.GetComponent<Cell>().GetCellDimensions();
-					gameObject.transform.position = new Vector3((float)j * cellDimensions.x * 0.85f + (float)((i % 2 != 0) ? (cellDimensions.x * 0.43f) : 0), 0f, (float)i * cellDimensions.z * 0.9f);
+					gameObject.transform.position = new Vector3(j * cellDimensions.x * 0.85f + ((i % 2 != 0) ? (cellDimensions.x * 0.43f) : 0), 0f, i * cellDimensions.z * 0.9f);
 					gameObject.GetComponent<Hexagon>().OffsetCoord = new Vector2(Width - j - 1, Height - i - 1);
 					gameObject.GetComponent<Hexagon>().HexGridType = hexGridType;
 					gameObject.GetComponent<Hexagon>().MovementCost = 2;

@@ -232,10 +232,10 @@ namespace LorroRa
 		{
 			if (rangeText != null)
 			{
-				rangeText.gameObject.SetActive(value: false);
+				rangeText.gameObject.SetActive(false);
 				if (range >= 0)
 				{
-					rangeText.gameObject.SetActive(value: true);
+					rangeText.gameObject.SetActive(true);
 					rangeText.color = defaultValueColor;
 					if (IsOutOfSkillRange(range))
 					{
@@ -291,10 +291,10 @@ namespace LorroRa
 		{
 			if (!(hitChanceText == null))
 			{
-				hitChanceText.gameObject.SetActive(value: false);
+				hitChanceText.gameObject.SetActive(false);
 				if (!(chanceToHit < 0f))
 				{
-					hitChanceText.gameObject.SetActive(value: true);
+					hitChanceText.gameObject.SetActive(true);
 					sb.Clear();
 					sb.Append(chanceToHit);
 					sb.Append("% Hit Chance");

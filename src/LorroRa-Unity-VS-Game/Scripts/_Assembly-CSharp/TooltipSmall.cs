@@ -27,38 +27,38 @@ namespace LorroRa
 			this.additional_info.text = additional_info;
 			if (title == "")
 			{
-				separator.gameObject.SetActive(value: false);
-				this.title.gameObject.SetActive(value: false);
+				separator.gameObject.SetActive(false);
+				this.title.gameObject.SetActive(false);
 				layoutElement.preferredWidth = 280f;
 			}
 			else
 			{
-				separator.gameObject.SetActive(value: true);
-				this.title.gameObject.SetActive(value: true);
+				separator.gameObject.SetActive(true);
+				this.title.gameObject.SetActive(true);
 				layoutElement.preferredWidth = 180f;
 			}
 			if (desc == "")
 			{
-				separator.gameObject.SetActive(value: false);
-				this.desc.gameObject.SetActive(value: false);
+				separator.gameObject.SetActive(false);
+				this.desc.gameObject.SetActive(false);
 			}
 			else
 			{
 				if (title != "")
 				{
-					separator.gameObject.SetActive(value: true);
+					separator.gameObject.SetActive(true);
 				}
-				this.desc.gameObject.SetActive(value: true);
+				this.desc.gameObject.SetActive(true);
 			}
 			if (additional_info == "")
 			{
-				separator_two.gameObject.SetActive(value: false);
-				this.additional_info.gameObject.SetActive(value: false);
+				separator_two.gameObject.SetActive(false);
+				this.additional_info.gameObject.SetActive(false);
 			}
 			else
 			{
-				separator_two.gameObject.SetActive(value: true);
-				this.additional_info.gameObject.SetActive(value: true);
+				separator_two.gameObject.SetActive(true);
+				this.additional_info.gameObject.SetActive(true);
 			}
 		}
 
