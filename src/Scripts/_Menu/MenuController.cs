@@ -322,7 +322,7 @@ namespace LorroRa
         {
             if (!isInstantLoad)
             {
-                StartCoroutine(SceneTransition.LoadScene(3));
+                StartCoroutine(SceneTransition.LoadScene(Constants.STORY_SCENE));
             }
             else
             {
@@ -337,7 +337,7 @@ namespace LorroRa
 
         public void ReloadScene()
         {
-            StartCoroutine(SceneTransition.LoadScene(1));
+            StartCoroutine(SceneTransition.LoadScene(Constants.MENU_SCENE));
         }
 
         public bool IsSplashScreenEnded()

@@ -1058,7 +1058,7 @@ namespace LorroRa{
             int currentMoney = character.GetMoney(type);
             currentMoney += value;
             if(type == CurrencyType.Mithrals){
-                if(currentMoney > 999999) currentMoney = 999999;
+                if(currentMoney > Constants.MAX_MITHRALS) currentMoney = Constants.MAX_MITHRALS;
             }
             SetValue(data.id, currentMoney);
         }

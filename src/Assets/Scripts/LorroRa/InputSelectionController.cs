@@ -32,7 +32,7 @@ namespace LorroRa
 				Debug.Log("Nintendo Switch detected");
                 MonoSingleton<SettingsManager>.Instance.IsJoystickPreferredInput = true;
 				keyPressed = true;
-				StartCoroutine(sceneTransition.LoadScene(1));
+				StartCoroutine(sceneTransition.LoadScene(Constants.MENU_SCENE));
 				return;
 			}
 
@@ -41,7 +41,7 @@ namespace LorroRa
                 Debug.Log("A joystick button was detected");
                 MonoSingleton<SettingsManager>.Instance.IsJoystickPreferredInput = true;
                 keyPressed = true;
-                StartCoroutine(sceneTransition.LoadScene(1));
+                StartCoroutine(sceneTransition.LoadScene(Constants.MENU_SCENE));
                 return;
             }
 
@@ -50,7 +50,7 @@ namespace LorroRa
 				Debug.Log("A key or mouse click has been detected");
                 MonoSingleton<SettingsManager>.Instance.IsJoystickPreferredInput = false;
                 keyPressed = true;
-				StartCoroutine(sceneTransition.LoadScene(1));
+				StartCoroutine(sceneTransition.LoadScene(Constants.MENU_SCENE));
 				return;
 			}
 		}

@@ -1209,7 +1209,7 @@ namespace LorroRa
         OnSceneTransition();
       }
 
-      StartCoroutine(SceneTransition.LoadScene(1));
+      StartCoroutine(SceneTransition.LoadScene(Constants.MENU_SCENE));
     }
 
     public void LoadCombatScene()
@@ -1223,7 +1223,7 @@ namespace LorroRa
         OnSceneTransition();
       }
 
-      StartCoroutine(SceneTransition.LoadScene(4));
+      StartCoroutine(SceneTransition.LoadScene(Constants.COMBAT_SCENE));
     }
 
     public StoryView GetStoryView() {
@@ -1448,7 +1448,7 @@ namespace LorroRa
       }
       else
       {
-        if (GameSaveManager.Instance.Storage.GetCount() >= 42)
+        if (GameSaveManager.Instance.Storage.GetCount() >= Constants.MAX_SAVES_CAPACITY)
         {
           ModalController.Instance.Choice("Nombre maximal de sauvegardes atteint. Veuillez en supprimer une.");
           return;

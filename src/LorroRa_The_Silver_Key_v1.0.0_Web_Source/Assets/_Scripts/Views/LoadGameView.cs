@@ -25,7 +25,7 @@ namespace LorroRa
     /// </summary>
     public class LoadGameView : DialogueView
     {
-        private const int MaxSaves = 42;
+        private const int MaxSaves = Constants.MAX_SAVES_CAPACITY;
 
         // ===========================
         // Inspector fields

@@ -783,7 +783,7 @@ namespace LorroRa
         {
             MonoSingleton<SettingsManager>.Instance.UpdateQualitySettings(false);
             OnStorySceneTransition?.Invoke();
-            StartCoroutine(SceneTransition.LoadScene(3));
+            StartCoroutine(SceneTransition.LoadScene(Constants.STORY_SCENE));
         }
 
         public bool IsVictory()
