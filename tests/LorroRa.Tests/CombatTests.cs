@@ -493,6 +493,22 @@ namespace LorroRa.Tests
         }
 
         [Fact]
+        public void ALightningStrikeThatIsNotResistedDealsOneDie()
+        {
+            Battle(stamina: 100);
+            HashSet<int> damages = new HashSet<int>();
+            for (int i = 0; i < 12; i++)
+            {
+                int hitPoints = Hero.HitPoints;
+                Hero.OnLightningStrikeHit(Nearest, 99);
+                damages.Add(hitPoints - Hero.HitPoints);
+            }
+
+            Assert.All(damages, damage => Assert.InRange(damage, 1, 6));
+            Assert.True(damages.Count > 1);
+        }
+
+        [Fact]
         public void ABlockStopsAHitThatCannotMiss()
         {
             Battle("Wayfarer", stamina: 40);

@@ -100,6 +100,18 @@ namespace LorroRa.Tests
         }
 
         [Fact]
+        public void AnUnreadableSavesFileIsKeptAsideBeforeTheNewGamesSaveReplacesIt()
+        {
+            string saves = Path.Combine(Application.persistentDataPath, "Saves");
+            File.WriteAllText(saves, "{broken");
+            Game.Start();
+
+            NewGame("Aldric");
+            Assert.NotNull(GameSaveManager.Instance.Storage.FindResumeSave());
+            Assert.Equal("{broken", File.ReadAllText(saves + ".bak"));
+        }
+
+        [Fact]
         public void OptionsApplyIsSavedAndReadBackAtTheNextStart()
         {
             Game.Command("click Options");
@@ -150,9 +162,16 @@ namespace LorroRa.Tests
         public void ExtrasListTheAchievementsAndTipsAndResetTheTips()
         {
             LocalStorage.SetTip("hint_welcome");
+            // an achievement of the Castle of Lost Souls, whose DLC isn't owned, is not counted
+            AchievementList achievements = Resources.Load<AchievementList>("Data/Achievements");
+            int count = achievements.achievements.Count;
+            Achievement castle = ScriptableObject.CreateInstance<Achievement>();
+            castle.id = "ACH_CASTLE";
+            castle.location = WorldmapArea.CastleOfLostSouls;
+            achievements.achievements.Add(castle);
             string screen = Game.Command("click Extras");
             Assert.DoesNotContain("Création du personnage", screen);
-            Assert.Matches(@"0/\d+ \(0%\)", screen);
+            Assert.Contains("0/" + count + " (0%)", screen);
 
             screen = Game.Command("click tabs1");
             Assert.Contains("Création du personnage", screen);

@@ -956,7 +956,7 @@ namespace LorroRa
                 return;
             }
 
-            var damage = UnityEngine.Random.Range(1, 1);
+            var damage = UnityEngine.Random.Range(1, 7);
             VFXManager.Instance.Play("Lightning", this.transform.position, this);
             SoundManager.Instance.PlaySingle("Lightning");
             if (this == null)

@@ -121,6 +121,7 @@ namespace LorroRa
 			catch (System.Exception ex)
 			{
 				Debug.Log(ex.Message);
+				FileManager.Save(FileManager.Load<string>("Saves"), "Saves.bak");
 			}
 
 			if (Storage == null)

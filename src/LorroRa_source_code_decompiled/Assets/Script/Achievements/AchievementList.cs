@@ -53,6 +53,10 @@ namespace LorroRa {
                 if (item.RequiresVioletOceanDLC()) {
                     if (!MonoSingleton<GamebookManager>.Instance.IsVioletOceanDLC()) continue;
                 }
+
+                if (item.RequiresCastleOfLostSoulsDLC()) {
+                    if (!MonoSingleton<GamebookManager>.Instance.IsCastleOfLostSoulsDLC()) continue;
+                }
                 
                 result++;
             }
