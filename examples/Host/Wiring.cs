@@ -58,7 +58,14 @@ namespace LorroRa.Host
             go.transform.SetParent(prefabs.transform, false);
             Component c = Add(go, type);
             prefabCache[type] = c;
+            // the cache above already ends a loop through this type, so a prefab made while a component of its type is
+            // being wired is wired too
+            bool wiring = building.Remove(type);
             Wire(c);
+            if (wiring)
+            {
+                building.Add(type);
+            }
             return c;
         }
 
@@ -141,8 +148,8 @@ namespace LorroRa.Host
         }
 
         /// <summary>What Unity's deserialization leaves in a serialized field that the file gives no value: never null but for
-        /// object references.</summary>
-        private static object Deserialized(Type type)
+        /// object references and for classes nested deeper than Unity's serialization depth limit (10).</summary>
+        private static object Deserialized(Type type, int depth = 0)
         {
             if (type == typeof(string))
             {
@@ -156,14 +163,14 @@ namespace LorroRa.Host
             {
                 return Activator.CreateInstance(type);
             }
-            if (type.IsClass && !typeof(UnityEngine.Object).IsAssignableFrom(type) && type.IsDefined(typeof(SerializableAttribute), false)
+            if (depth < 10 && type.IsClass && !typeof(UnityEngine.Object).IsAssignableFrom(type) && type.IsDefined(typeof(SerializableAttribute), false)
                 && type.GetConstructor(Type.EmptyTypes) != null)
             {
                 // its own fields are deserialized the same way (a ShipList's ships: an empty list)
                 object made = Activator.CreateInstance(type);
                 foreach (FieldInfo f in Fields(type).Where(f => f.GetValue(made) == null))
                 {
-                    f.SetValue(made, Deserialized(f.FieldType));
+                    f.SetValue(made, Deserialized(f.FieldType, depth + 1));
                 }
                 return made;
             }
